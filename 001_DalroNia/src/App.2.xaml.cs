@@ -1,0 +1,72 @@
+using System;
+using DalroNia.Services;
+using Prism;
+using Prism.DryIoc;
+using Prism.Events;
+using Prism.Ioc;
+using Prism.Navigation;
+using DalroNia.Services.Recorder;
+using System.Globalization;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace DalroNia
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class App : PrismApplication
+    {
+        private IPreferencesService _preferencesService;
+        private IEventAggregator _eventAggregator;
+
+        /// <summary>
+        /// True only when the parameterless constructor passed a null initializer.
+        /// </summary>
+        public bool IsDesignTime => PlatformInitializer == null;
+
+        public App() : this(null) { }
+
+        public App(IPlatformInitializer initializer) : base(initializer) { }
+
+        private void SetCulture()
+        {
+            // Throws if CultureName is not a valid culture name.
+            CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo(_preferencesService.CultureName);
+        }
+
+        protected override async void OnInitialized()
+        {
+            // Loads the app-wide styles and templates before any page is shown.
+            InitializeComponent();
+
+            await SetStartPage();
+        }
+
+        /// <summary>
+        /// The argument is ignored; it only rebuilds the start page.
+        /// </summary>
+        private async void RefreshCulture(string obj)
+        {
+            await SetStartPage();
+        }
+
+        private async Task SetStartPage()
+        {
+            if (_preferencesService.HasRegistered || _preferencesService.SkipRegistration)
+            {
+                // The leading slash makes this an absolute route, so the start page is reset.
+                await NavigationService.NavigateAsync("/NavigationPage/MenuPage");
+            }
+            else
+            {
+                var param = new NavigationParameters();
+                // The register page is told it was opened at launch.
+                param.Add("InitialPage", true);
+                await NavigationService.NavigateAsync("RegisterPage", param);
+            }
+
+            // Stored in UTC, and only after navigation has finished.
+            _preferencesService.LastLaunchTime = DateTime.UtcNow;
+        }
+    }
+}

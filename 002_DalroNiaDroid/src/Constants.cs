@@ -1,0 +1,25 @@
+namespace DalroNia.Droid
+{
+    public static class Constants
+    {
+        /// <summary>
+        /// Action and extra keys shared by whoever broadcasts picker results and the receivers that
+        /// filter on them; both sides must use the same strings.
+        /// </summary>
+        public static string BluetoothEnabledResult = "com.pelrano.dalronia.BluetoothEnabledResult";
+
+        public static string ResultCode = "com.pelrano.dalronia.ResultCode";
+
+        public static string CreateFileResult = "com.pelrano.dalronia.CreateFileResult";
+        
+        public static string CreateFileUri = "com.pelrano.dalronia.CreateFileUri";
+
+        /// <summary>
+        /// Request codes passed to StartActivityForResult; each must stay distinct so results can
+        /// be told apart.
+        /// </summary>
+        public static int REQUEST_ENABLE_BT = 2;
+
+        public static int CREATE_FILE = 3;
+    }
+}

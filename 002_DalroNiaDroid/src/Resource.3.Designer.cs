@@ -1,0 +1,20 @@
+namespace DalroNia.Droid
+{
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.2.0.93")]
+    public partial class Resource
+    {
+        
+        public partial class Color
+        {
+            
+            static Color()
+            {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Color()
+            {
+            }
+        }
+    }
+}
