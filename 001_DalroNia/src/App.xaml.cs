@@ -5,8 +5,8 @@ using Prism.DryIoc;
 using Prism.Events;
 using Prism.Ioc;
 using Prism.Navigation;
-using DalroNia.Services.Recorder;
 using System.Globalization;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -29,6 +29,7 @@ namespace DalroNia
 
         private void SetCulture()
         {
+            // Throws if CultureName is not a valid culture name.
             CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo(_preferencesService.CultureName);
         }
 
@@ -43,12 +44,15 @@ namespace DalroNia
             await SetStartPage();
         }
 
+        /// <summary>
+        /// The argument is ignored; it only rebuilds the start page.
+        /// </summary>
         private async void RefreshCulture(string obj)
         {
             await SetStartPage();
         }
 
-        private async System.Threading.Tasks.Task SetStartPage()
+        private async Task SetStartPage()
         {
             // Either flag is enough to go to the menu.
             if (_preferencesService.HasRegistered || _preferencesService.SkipRegistration)
@@ -59,6 +63,7 @@ namespace DalroNia
             else
             {
                 var param = new NavigationParameters();
+                // The register page is told it was opened at launch.
                 param.Add("InitialPage", true);
                 await NavigationService.NavigateAsync("RegisterPage", param);
             }

@@ -1,6 +1,5 @@
 namespace DalroNia.Droid
 {
-    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.2.0.93")]
     public partial class Resource
     {
         

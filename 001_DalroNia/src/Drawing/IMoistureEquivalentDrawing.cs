@@ -2,6 +2,9 @@ using DalroNia.Models;
 
 namespace DalroNia.Drawing
 {
+    /// <summary>
+    /// A drawing that can show the equivalent moisture values once they are known.
+    /// </summary>
     public interface IMoistureEquivalentDrawing : IDrawing
     {
         /// <summary>

@@ -6,14 +6,6 @@ using SkiaSharp.Views.Forms;
 namespace DalroNia.Drawing
 {
     /// <summary>
-    /// A drawing that can show the equivalent moisture values once they are known.
-    /// </summary>
-    public interface IMoistureEquivalentDrawing : IDrawing
-    {
-        void SetResults(string units, DewpointValues results);
-    }
-
-    /// <summary>
     /// Dial of six concentric bands, one per unit, with a button per band that requests a value;
     /// button ids double as unit keys for SetResults.
     /// </summary>

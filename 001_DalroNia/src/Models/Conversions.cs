@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using DalroNia.Models.Bluetooth.Enums;
+using static DalroNia.Models.Bluetooth.Enums;
 
 namespace DalroNia.Models
 {
@@ -17,26 +17,23 @@ namespace DalroNia.Models
         {
             switch (sensorType)
             {
-                case SENSOR_TYPE.FST_SENS:
+                case SENSOR_TYPE.BLUE:
                     return "#0000FF";
 
-                case SENSOR_TYPE.EC_CELL:
+                case SENSOR_TYPE.PURPLE:
                     return "#AC18EB";
 
-                case SENSOR_TYPE.SENS_O2:
+                case SENSOR_TYPE.GREY:
                     return "#999999";
 
-                case SENSOR_TYPE.CO_SENS:
+                case SENSOR_TYPE.RED:
                     return "#FF0000";
 
-                case SENSOR_TYPE.SENS_AMP:
+                case SENSOR_TYPE.SILVER:
                     return "#999999";
 
-                case SENSOR_TYPE.H2S_SENS:
+                case SENSOR_TYPE.CUSTOM:
                     return "#DD571C";
-
-                case SENSOR_TYPE.ALOX:
-                    return "#FF0000";
 
                 default:
                     return "#FF0000";

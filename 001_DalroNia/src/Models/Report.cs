@@ -1,5 +1,4 @@
 using System;
-using DalroNia.Data;
 
 namespace DalroNia.Models
 {

@@ -1,7 +1,7 @@
 using System;
 using DalroNia.Models;
 using Prism.Mvvm;
-using DalroNia.Models.Bluetooth.Enums;
+using static DalroNia.Models.Bluetooth.Enums;
 
 namespace DalroNia.Services
 {
@@ -115,9 +115,9 @@ namespace DalroNia.Services
             {
                 return Units switch
                 {
-                    UNIT_TYPE.DEGC => Conversions.FormatValue(_reading, "degc"),
-                    UNIT_TYPE.DEGF => Conversions.FormatValue(_reading, "degf"),
-                    UNIT_TYPE.MGM3 => Conversions.FormatValue(_reading, "mgm3"),
+                    UNIT_TYPE.CTD => Conversions.FormatValue(_reading, "degc"),
+                    UNIT_TYPE.FTD => Conversions.FormatValue(_reading, "degf"),
+                    UNIT_TYPE.GM3 => Conversions.FormatValue(_reading, "mgm3"),
                     UNIT_TYPE.LBMMSCF => Conversions.FormatValue(_reading, "lbmmscf"),
                     UNIT_TYPE.PPMV => Conversions.FormatValue(_reading, "ppmv"),
                     UNIT_TYPE.PPMW => Conversions.FormatValue(_reading, "ppmw"),
@@ -142,9 +142,9 @@ namespace DalroNia.Services
             {
                 return Units switch
                 {
-                    UNIT_TYPE.DEGC => Collections.UnitCodeLookup["degc"],
-                    UNIT_TYPE.DEGF => Collections.UnitCodeLookup["degf"],
-                    UNIT_TYPE.MGM3 => Collections.UnitCodeLookup["mgm3"],
+                    UNIT_TYPE.CTD => Collections.UnitCodeLookup["degc"],
+                    UNIT_TYPE.FTD => Collections.UnitCodeLookup["degf"],
+                    UNIT_TYPE.GM3 => Collections.UnitCodeLookup["mgm3"],
                     UNIT_TYPE.LBMMSCF => Collections.UnitCodeLookup["lbmmscf"],
                     UNIT_TYPE.PPMV => Collections.UnitCodeLookup["ppmv"],
                     UNIT_TYPE.PPMW => Collections.UnitCodeLookup["ppmw"],

@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using Android.Bluetooth;
 using DalroNia.Common.Reports;
 using DalroNia.Models.Bluetooth;
-using DalroNia.Models.Bluetooth.Enums;
+using static DalroNia.Models.Bluetooth.Enums;
 
 namespace DalroNia.Droid.Bluetooth
 {

@@ -4,7 +4,7 @@ using System.IO;
 using System.Threading.Tasks;
 using DalroNia.Common.Reports;
 using Newtonsoft.Json;
-using Enums = DalroNia.Common.Enums;
+using Enums = DalroNia.Models.Bluetooth.Enums;
 
 namespace DalroNia.Reports
 {
@@ -26,7 +26,7 @@ namespace DalroNia.Reports
 
                 await stw.WriteLineAsync(data.Readings.BatteryStatustoString());
                 // check for memory presents
-                if((data.DeviceInfo.FeatureFlags & Enums.DEVICE_FEATURE_FLAG.MEMORY_PRESENT) != 0)         // memory information available  
+                if((data.DeviceInfo.FeatureFlags & Enums.FEATURES.IS_LOGGER) != 0)         // memory information available  
                 {
                     await stw.WriteLineAsync($"Memory Available: {data.Readings.MemoryPercentage}%");
                 }

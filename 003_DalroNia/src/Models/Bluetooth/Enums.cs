@@ -6,7 +6,7 @@ namespace DalroNia.Models.Bluetooth
     /// These values follow the device protocol, so changing any number or the order of implicitly
     /// numbered members breaks communication.
     /// </summary>
-    public class Enums
+    public partial class Enums
     {
         public enum BOOLEAN : int
         {
@@ -52,7 +52,10 @@ namespace DalroNia.Models.Bluetooth
             BTH_RX_STATE_WAIT_STX = 0,
             BTH_RX_STATE_WAIT_LENGTH,
             BTH_RX_STATE_WAIT_BODY,
-            BTH_RX_STATE_WAIT_ETX
+            BTH_RX_STATE_WAIT_ETX,
+            IDLE = BTH_RX_STATE_WAIT_STX,
+            GOT_STX = BTH_RX_STATE_WAIT_LENGTH,
+            RX = BTH_RX_STATE_WAIT_BODY
         }
 
         public enum BTH_SERVICE_STATE : int
@@ -86,7 +89,8 @@ namespace DalroNia.Models.Bluetooth
         {
             Factory = 0,
             Reps,
-            File
+            File,
+            CERT_CURRENT
         }
 
         /// <summary>
@@ -144,7 +148,14 @@ namespace DalroNia.Models.Bluetooth
             COMMS_STATUS_SOCKET_ERROR,
             COMMS_STATUS_TIMEOUT,
             COMMS_STATUS_USB_ERROR,
-            COMMS_STATUS_SEQUENCE_ERROR
+            COMMS_STATUS_SEQUENCE_ERROR,
+            COMMS_OK = COMMS_STATUS_OK,
+            COMMS_SUCCESS = COMMS_STATUS_OK,
+            SUCCESS = COMMS_STATUS_OK,
+            FAILED = COMMS_STATUS_SOCKET_ERROR,
+            TIMEOUT = COMMS_STATUS_TIMEOUT,
+            COMMS_MALFORMED_PACKET = COMMS_STATUS_DEVICE_ERROR,
+            COMMS_BAD_SEQUENCE_ERROR = COMMS_STATUS_SEQUENCE_ERROR
         }
 
 		public enum DATE_FORMAT : int

@@ -1,4 +1,4 @@
-using DalroNia.Models.Bluetooth.Enums;
+using static DalroNia.Models.Bluetooth.Enums;
 using static DalroNia.Models.Bluetooth.Utils.Checksum;
 
 namespace DalroNia.Models.Bluetooth
@@ -115,12 +115,12 @@ namespace DalroNia.Models.Bluetooth
         }
 
         /// <summary>
-        /// DATE_FORMAT.MMDDYY returns the day-first pattern and every other value returns the
+        /// DATE_FORMAT.DD_MM_YY returns the day-first pattern and every other value returns the
         /// month-first pattern; callers see that result, not the enum name.
         /// </summary>
         public string GetDateFormat()
         {
-            if(DateFormat == DATE_FORMAT.MMDDYY)
+            if(DateFormat == DATE_FORMAT.DD_MM_YY)
                 return "HH:mm dd/MM/yy";
             else
                 return "HH:mm MM/dd/yy";
@@ -134,7 +134,7 @@ namespace DalroNia.Models.Bluetooth
         {
             switch(Units1)
             {
-                case UNIT_TYPE.CELSIUS:   return "°C";
+                case UNIT_TYPE.CTD:   return "°C";
                 case UNIT_TYPE.FTD:       return "°F";
                 case UNIT_TYPE.PPMV:      return "ppm(V)";
                 case UNIT_TYPE.PPMW:      return "ppm(W)";
@@ -152,7 +152,7 @@ namespace DalroNia.Models.Bluetooth
         {
             switch(Units2)
             {
-                case UNIT_TYPE.CELSIUS:   return "°C";
+                case UNIT_TYPE.CTD:   return "°C";
                 case UNIT_TYPE.FTD:       return "°F";
                 case UNIT_TYPE.PPMV:      return "ppm(V)";
                 case UNIT_TYPE.PPMW:      return "ppm(W)";

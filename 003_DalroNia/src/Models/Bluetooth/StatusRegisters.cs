@@ -1,4 +1,4 @@
-using DalroNia.Models.Bluetooth.Enums;
+using static DalroNia.Models.Bluetooth.Enums;
 
 namespace DalroNia.Models.Bluetooth
 {

@@ -4,6 +4,10 @@ using System.Threading.Tasks;
 
 namespace DalroNia.Device.Services
 {
+    /// <summary>
+    /// Builds report documents as streams, one from collected instrument details and one from
+    /// stored data supplied as XML text.
+    /// </summary>
     public interface IReportsService
     {
         /// <summary>

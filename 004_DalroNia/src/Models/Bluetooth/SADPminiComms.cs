@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 using DalroNia.Common.Models.Bluetooth;
 using DalroNia.Models.Bluetooth.Utils;
-using Enums = DalroNia.Common.Enums;
+using Enums = DalroNia.Models.Bluetooth.Enums;
 
 using DalroNia.Services;
 

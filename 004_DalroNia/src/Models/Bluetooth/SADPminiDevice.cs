@@ -129,7 +129,7 @@ namespace DalroNia.Models.Bluetooth
                     // Fixed-length character fields are padded with nulls, so trailing nulls are
                     // trimmed before storing the text.
                     DeviceDetails.Version = ((new string(QueryAnswer.Version)).TrimEnd('\0'));
-                    DeviceDetails.SerialNumber = (uint)(QueryAnswer.SerialNumber);
+                    DeviceDetails.SerialNumber = QueryAnswer.SerialNumber;
                     DeviceDetails.FactoryID = QueryAnswer.FactoryID;
                     DeviceDetails.MACAddress = ((new string(QueryAnswer.MACAddress)).TrimEnd('\0'));
                     // A zero first byte means no Bluetooth address is present, and the field is
@@ -344,7 +344,7 @@ namespace DalroNia.Models.Bluetooth
         /// <summary>
         /// Reads the chosen certificate type into the certificate held by this device object.
         /// </summary>
-        public async Task<Enums.COMMS_STATUS> ReadCurrentCalCert(Enums.CERT_TYPE type)
+        public async Task<Enums.COMMS_STATUS> ReadCurrentCalCert(Enums.CERT_TYPE type = Enums.CERT_TYPE.CERT_CURRENT)
         {
             Enums.COMMS_STATUS returnValue;
 

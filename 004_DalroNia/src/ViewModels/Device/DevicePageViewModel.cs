@@ -7,7 +7,7 @@ using DalroNia.Common.Reports;
 using DalroNia.Events;
 using DalroNia.Models;
 using DalroNia.Models.Bluetooth;
-using DalroNia.Models.Bluetooth.Enums;
+using static DalroNia.Models.Bluetooth.Enums;
 using DalroNia.Reports;
 using DalroNia.Resources;
 using DalroNia.Services;
@@ -423,12 +423,12 @@ namespace DalroNia.ViewModels.Device
             // that reading unchanged.
             switch (_settings.Units1)
             {
-                case Models.Bluetooth.Enums.UNIT_TYPE.DEGC:
-                case Models.Bluetooth.Enums.UNIT_TYPE.DEGF:
+                case Models.Bluetooth.Enums.UNIT_TYPE.CTD:
+                case Models.Bluetooth.Enums.UNIT_TYPE.FTD:
                     ProcessTemperatureDewPoint_1(data);
                     break;
-                case Models.Bluetooth.Enums.UNIT_TYPE.PPMv:
-                case Models.Bluetooth.Enums.UNIT_TYPE.PPMw:
+                case Models.Bluetooth.Enums.UNIT_TYPE.PPMV:
+                case Models.Bluetooth.Enums.UNIT_TYPE.PPMW:
                 case Models.Bluetooth.Enums.UNIT_TYPE.GM3:
                 case Models.Bluetooth.Enums.UNIT_TYPE.LBMMSCF:
                     ProcessConcentration_1(data);
@@ -437,12 +437,12 @@ namespace DalroNia.ViewModels.Device
 
             switch (_settings.Units2)
             {
-                case Models.Bluetooth.Enums.UNIT_TYPE.DEGC:
-                case Models.Bluetooth.Enums.UNIT_TYPE.DEGF:
+                case Models.Bluetooth.Enums.UNIT_TYPE.CTD:
+                case Models.Bluetooth.Enums.UNIT_TYPE.FTD:
                     ProcessTemperatureDewPoint_2(data);
                     break;
-                case Models.Bluetooth.Enums.UNIT_TYPE.PPMv:
-                case Models.Bluetooth.Enums.UNIT_TYPE.PPMw:
+                case Models.Bluetooth.Enums.UNIT_TYPE.PPMV:
+                case Models.Bluetooth.Enums.UNIT_TYPE.PPMW:
                 case Models.Bluetooth.Enums.UNIT_TYPE.GM3:
                 case Models.Bluetooth.Enums.UNIT_TYPE.LBMMSCF:
                     ProcessConcentration_2(data);
@@ -456,14 +456,14 @@ namespace DalroNia.ViewModels.Device
 
             // The value is converted only from Fahrenheit to Celsius, and only when the user
             // overrides device units with degc.
-            if (_preferencesService.OverrideDeviceUnits && _preferencesService.TemperatureUnit == "degc" && _settings.Units1 == Models.Bluetooth.Enums.UNIT_TYPE.DEGF)
+            if (_preferencesService.OverrideDeviceUnits && _preferencesService.TemperatureUnit == "degc" && _settings.Units1 == Models.Bluetooth.Enums.UNIT_TYPE.FTD)
             {
                 value = Models.Conversions.FahrenheitToCelsius(value);
             }
 
             // Label unit is degc if the user forces degc or the device reports Celsius. Otherwise
             // it is degf.
-            var unit = (_preferencesService.OverrideDeviceUnits && _preferencesService.TemperatureUnit == "degc") || _settings.Units1 == Models.Bluetooth.Enums.UNIT_TYPE.DEGC ? "degc" : "degf";
+            var unit = (_preferencesService.OverrideDeviceUnits && _preferencesService.TemperatureUnit == "degc") || _settings.Units1 == Models.Bluetooth.Enums.UNIT_TYPE.CTD ? "degc" : "degf";
 
             Reading1ViewModel.ReadingValue = value;
             Reading1ViewModel.ScaleValue = value;
@@ -575,7 +575,7 @@ namespace DalroNia.ViewModels.Device
                     gasValue = done.LbsPerMmscf;
                     gasUnit = Collections.UnitCodeLookup["lbmmscf"];
                     gasTarget = "lbmmscf";
-                    gasParam = _settings.GasType == Models.Bluetooth.Enums.GAS_TYPE.NAT_GAS ? AppResources.InNaturalGasLabel : AppResources.InIdealGasLabel;
+                    gasParam = _settings.GasType == Models.Bluetooth.Enums.GAS_TYPE.NATURAL_GAS ? AppResources.InNaturalGasLabel : AppResources.InIdealGasLabel;
                     gasMin = 1e-6;
                     gasMax = 10000;
                     break;
@@ -603,12 +603,12 @@ namespace DalroNia.ViewModels.Device
             // scale or range.
             double value = data.SensorSub;
 
-            if (_preferencesService.OverrideDeviceUnits && _preferencesService.TemperatureUnit == "degc" && _settings.Units2 == Models.Bluetooth.Enums.UNIT_TYPE.DEGF)
+            if (_preferencesService.OverrideDeviceUnits && _preferencesService.TemperatureUnit == "degc" && _settings.Units2 == Models.Bluetooth.Enums.UNIT_TYPE.FTD)
             {
                 value = Models.Conversions.FahrenheitToCelsius(value);
             }
 
-            var unit = (_preferencesService.OverrideDeviceUnits && _preferencesService.TemperatureUnit == "degc") || _settings.Units2 == Models.Bluetooth.Enums.UNIT_TYPE.DEGC ? "degc" : "degf";
+            var unit = (_preferencesService.OverrideDeviceUnits && _preferencesService.TemperatureUnit == "degc") || _settings.Units2 == Models.Bluetooth.Enums.UNIT_TYPE.CTD ? "degc" : "degf";
             var delta = unit == "degc" ? AppResources.DegCDewpointLabel : AppResources.DegFDewpointLabel;
 
             Reading2ViewModel.ReadingValue = value;
@@ -688,7 +688,7 @@ namespace DalroNia.ViewModels.Device
                     gasValue = done.LbsPerMmscf;
                     gasUnit = Collections.UnitCodeLookup["lbmmscf"];
                     gasTarget = "lbmmscf";
-                    gasParam = _settings.GasType == Models.Bluetooth.Enums.GAS_TYPE.NAT_GAS ? AppResources.InNaturalGasLabel : AppResources.InIdealGasLabel;
+                    gasParam = _settings.GasType == Models.Bluetooth.Enums.GAS_TYPE.NATURAL_GAS ? AppResources.InNaturalGasLabel : AppResources.InIdealGasLabel;
                     break;
             }
 

@@ -92,14 +92,14 @@ namespace DalroNia.ViewModels.Device
             // Units other than those listed add no point to the graph.
             switch (_settings.Units1)
             {
-                case Enums.UNIT_TYPE.C:
-                case Enums.UNIT_TYPE.F:
+                case Enums.UNIT_TYPE.CTD:
+                case Enums.UNIT_TYPE.FTD:
                     ProcessTemperatureDewPoint(data);
                     break;
                 case Enums.UNIT_TYPE.PPMW:
                 case Enums.UNIT_TYPE.PPMV:
-                case Enums.UNIT_TYPE.PPB:
-                case Enums.UNIT_TYPE.MGM3:
+                case Enums.UNIT_TYPE.LBMMSCF:
+                case Enums.UNIT_TYPE.GM3:
                     ProcessConcentration(data);
                     break;
             }
@@ -111,7 +111,7 @@ namespace DalroNia.ViewModels.Device
 
             // Converts only when the user overrides to Celsius and the meter reports Fahrenheit.
             // All other combinations graph the raw value.
-            if (_preferencesService.OverrideDeviceUnits && _preferencesService.TemperatureUnit == "degc" && _settings.Units1 == Enums.UNIT_TYPE.F)
+            if (_preferencesService.OverrideDeviceUnits && _preferencesService.TemperatureUnit == "degc" && _settings.Units1 == Enums.UNIT_TYPE.FTD)
             {
                 value = Conversions.FahrenheitToCelsius(value);
             }

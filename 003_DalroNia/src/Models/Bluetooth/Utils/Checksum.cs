@@ -1,5 +1,5 @@
 using System;
-using DalroNia.Models.Bluetooth.Enums;
+using static DalroNia.Models.Bluetooth.Enums;
 using DalroNia.Models.Bluetooth.Utils;
 
 namespace DalroNia.Models.Bluetooth.Utils
