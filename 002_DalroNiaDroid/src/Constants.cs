@@ -6,20 +6,20 @@ namespace DalroNia.Droid
         /// Action and extra keys shared by whoever broadcasts picker results and the receivers that
         /// filter on them; both sides must use the same strings.
         /// </summary>
-        public static string BluetoothEnabledResult = "com.pelrano.dalronia.BluetoothEnabledResult";
+        public const string BluetoothEnabledResult = "com.pelrano.dalronia.BluetoothEnabledResult";
 
-        public static string ResultCode = "com.pelrano.dalronia.ResultCode";
+        public const string ResultCode = "com.pelrano.dalronia.ResultCode";
 
-        public static string CreateFileResult = "com.pelrano.dalronia.CreateFileResult";
+        public const string CreateFileResult = "com.pelrano.dalronia.CreateFileResult";
         
-        public static string CreateFileUri = "com.pelrano.dalronia.CreateFileUri";
+        public const string CreateFileUri = "com.pelrano.dalronia.CreateFileUri";
 
         /// <summary>
         /// Request codes passed to StartActivityForResult; each must stay distinct so results can
         /// be told apart.
         /// </summary>
-        public static int REQUEST_ENABLE_BT = 2;
+        public const int REQUEST_ENABLE_BT = 2;
 
-        public static int CREATE_FILE = 3;
+        public const int CREATE_FILE = 3;
     }
 }

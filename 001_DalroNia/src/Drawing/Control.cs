@@ -1,4 +1,5 @@
 using SkiaSharp;
+using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
 
 namespace DalroNia.Drawing

@@ -114,7 +114,7 @@ namespace DalroNia.Drawing
             // give -40.0.
             var thermometricLagReading = Math.Round(dewpointAtPressure, 1, MidpointRounding.AwayFromZero);
             // The same formatted string goes to both labels so they never disagree.
-            var concentrationString = FormatValue(ppmVolume, "ppmv");
+            var concentrationString = ppmVolume.FormatValue("ppmv");
 
             _dpLabel.Text = $"{thermometricLagReading} {UnitCodeLookup[dewpointScale]} Td";
             _concentrationLabel1.Text = $"{concentrationString} ppm(V)";

@@ -109,13 +109,13 @@ namespace DalroNia.ViewModels
                 // change.
                 if (value)
                 {
-                    var valid = BarometerViewModel.Enable(suppressErrors: true);
+                    var valid = BarometerViewModel.Enable(overridePreferences: true);
                     _useDeviceBarometer = valid;
                     HasChanges = valid;
                 }
                 else
                 {
-                    BarometerViewModel.Disable(suppressErrors: true);
+                    BarometerViewModel.Disable(overridePreferences: true);
                     _useDeviceBarometer = false;
                     HasChanges = true;
                 }
@@ -275,14 +275,14 @@ namespace DalroNia.ViewModels
             // it does not run while the page is hidden.
             if (_useDeviceBarometer)
             {
-                BarometerViewModel.Enable(suppressErrors: true);
+                BarometerViewModel.Enable(overridePreferences: true);
             }
         }
 
         public override void OnNavigatedFrom(INavigationParameters parameters)
         {
             base.OnNavigatedFrom(parameters);
-            BarometerViewModel.Disable(suppressErrors: true);
+            BarometerViewModel.Disable(overridePreferences: true);
         }
 
         #endregion

@@ -172,7 +172,7 @@ namespace DalroNia.Droid.Bluetooth
 
         protected virtual void OnAdapterStateChanged(State state)
         {
-            AdapterStateChanged?.Invoke(this, state);
+            AdapterStateChanged?.Invoke(this, (AdapterState)state);
         }
 
         protected virtual void OnDeviceConnected()

@@ -5,6 +5,7 @@ using Prism.Navigation;
 using DalroNia.Events;
 using DalroNia.Services;
 using Xamarin.Forms;
+using Device = Xamarin.Forms.Device;
 
 namespace DalroNia.ViewModels.Base
 {

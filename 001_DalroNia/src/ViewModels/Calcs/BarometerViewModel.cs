@@ -5,6 +5,7 @@ using DalroNia.Resources;
 using DalroNia.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Device = Xamarin.Forms.Device;
 
 namespace DalroNia.ViewModels.Calcs
 {

@@ -117,7 +117,7 @@ namespace DalroNia.ViewModels.Calcs
             base.OnNavigatedTo(parameters);
             // Each page enables the barometer on arrival and disables it in OnNavigatingFrom; the
             // two calls must stay paired.
-            BarometerViewModel.Enable(should_warn: false);
+            BarometerViewModel.Enable(overridePreferences: false);
 
             if (parameters.ContainsKey("requestType") && (RequestType)parameters["requestType"] == RequestType.Mcu)
             {
@@ -165,7 +165,7 @@ namespace DalroNia.ViewModels.Calcs
         public override void OnNavigatingFrom()
         {
             base.OnNavigatingFrom();
-            BarometerViewModel.Disable(should_warn: false);
+            BarometerViewModel.Disable(overridePreferences: false);
         }
 
         private void Calculate(CalcParameters calcParameters)

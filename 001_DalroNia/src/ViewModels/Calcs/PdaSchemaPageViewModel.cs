@@ -81,7 +81,7 @@ namespace DalroNia.ViewModels.Calcs
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
             base.OnNavigatedTo(parameters);
-            BarometerViewModel.Enable(should_warn: false);
+            BarometerViewModel.Enable(overridePreferences: false);
 
             // A popup returns either a dewpoint or a pressure; the result is calculated only once
             // both have been entered.
@@ -109,7 +109,7 @@ namespace DalroNia.ViewModels.Calcs
         public override void OnNavigatingFrom()
         {
             base.OnNavigatingFrom();
-            BarometerViewModel.Disable(should_warn: false);
+            BarometerViewModel.Disable(overridePreferences: false);
         }
 
         private void Drawing_RequestValue(object sender, RequestValueArgs e)

@@ -13,7 +13,7 @@ namespace DalroNia.Device.Services
         /// </summary>
         public async Task<Stream> CreateDeviceDetailsReport(DeviceDetailsReportData request)
         {
-            AuthMode = AuthMode.Anonymous;
+            AuthMode = AuthMode.None;
             Retries = 0;
             TimeOut = 60000;
             return (await Post<Stream, DeviceDetailsReportData>("reports/devicedetailsreport", request)).Data;
@@ -21,7 +21,7 @@ namespace DalroNia.Device.Services
 
         public async Task<Stream> CreateDeviceDataReport(string xml)
         {
-            AuthMode = AuthMode.Anonymous;
+            AuthMode = AuthMode.None;
             Retries = 0;
             TimeOut = 60000;
             return (await PostXml<Stream>("reports/devicedatareport", xml)).Data;

@@ -46,7 +46,7 @@ namespace DalroNia.ViewModels.Device
 			get
 			{
 				// The enable control shows only while the adapter is off or turning off.
-				return (_bluetoothService?.AdapterState == BluetoothAdapterState.Disabled) ||
+				return (_bluetoothService?.AdapterState == BluetoothAdapterState.Off) ||
 					(_bluetoothService.AdapterState == BluetoothAdapterState.TurningOff);
 			}
 		}

@@ -376,7 +376,7 @@ namespace DalroNia.ViewModels.Device
                     Date = DateTime.UtcNow,
                     DeviceName = _reportData.DeviceInfo.FormattedSerialNumber(),
                     FileName = filePath,
-                    ReportType = Models.ReportType.DeviceData
+                    ReportType = Models.ReportType.Data
                 });
 
                 await _storageService.Save("ReportsKey", reports);

@@ -12,7 +12,7 @@ namespace DalroNia.ViewModels.Device
         public ReportType ReportType { get; set; }
 
         public bool IsExcel => ReportType == ReportType.DataExcel;
-        public bool IsPdf => ReportType == ReportType.InfoPdf;
+        public bool IsPdf => ReportType == ReportType.DeviceDetailsPdf;
 
         public string GroupName
         {
@@ -20,8 +20,8 @@ namespace DalroNia.ViewModels.Device
             {
                 switch (ReportType)
                 {
-                    case ReportType.InfoText: return AppResources.DeviceInfoLabel;
-                    case ReportType.DataXml: return AppResources.DeviceDataLabel;
+                    case ReportType.DeviceDetails: return AppResources.DeviceInfoLabel;
+                    case ReportType.Data: return AppResources.DeviceDataLabel;
                     // Only the text and XML types have group labels. The Excel and PDF types fall
                     // through to "Unknown".
                     default: return "Unknown";

@@ -98,7 +98,7 @@ namespace DalroNia.ViewModels.Device
                 return;
             }
 
-            if (report.ReportType == ReportType.InfoPdf)
+            if (report.ReportType == ReportType.DeviceDetailsPdf)
             {
                 await Launcher.OpenAsync(new OpenFileRequest
                 {
@@ -124,7 +124,7 @@ namespace DalroNia.ViewModels.Device
         private async Task ExportToExcel(ReportViewModel report)
         {
             // Only XML data reports can be converted to Excel.
-            if (report.ReportType != ReportType.DataXml)
+            if (report.ReportType != ReportType.Data)
             {
                 return;
             }
@@ -214,7 +214,7 @@ namespace DalroNia.ViewModels.Device
         {
             // Only device-info text reports convert. Their data is read from a ".json" file with
             // the same name.
-            if (report.ReportType != ReportType.InfoText)
+            if (report.ReportType != ReportType.DeviceDetails)
             {
                 return;
             }
@@ -265,7 +265,7 @@ namespace DalroNia.ViewModels.Device
                         Date = DateTime.UtcNow,
                         DeviceName = report.DeviceName,
                         FileName = fileName,
-                        ReportType = ReportType.InfoPdf,
+                        ReportType = ReportType.DeviceDetailsPdf,
                     };
 
                     reports.Add(pdf);
@@ -326,11 +326,11 @@ namespace DalroNia.ViewModels.Device
 
             await _storageService.Save("ReportsKey", reports);
 
-            if (report.ReportType == ReportType.DataXml || report.ReportType == ReportType.DataExcel)
+            if (report.ReportType == ReportType.Data || report.ReportType == ReportType.DataExcel)
             {
                 DataReports.Remove(report);
             }
-            else if (report.ReportType == ReportType.InfoText || report.ReportType == ReportType.InfoPdf)
+            else if (report.ReportType == ReportType.DeviceDetails || report.ReportType == ReportType.DeviceDetailsPdf)
             {
                 DeviceDetailsReports.Remove(report);
             }
@@ -384,11 +384,11 @@ namespace DalroNia.ViewModels.Device
             // Newest first. Types other than the four listed are skipped.
             foreach (var report in reports.OrderByDescending(r => r.Date).ToList())
             {
-                if (report.ReportType == ReportType.DataXml || report.ReportType == ReportType.DataExcel)
+                if (report.ReportType == ReportType.Data || report.ReportType == ReportType.DataExcel)
                 {
                     DataReports.Add(ReportViewModel.FromModel(report));
                 }
-                else if (report.ReportType == ReportType.InfoText || report.ReportType == ReportType.InfoPdf)
+                else if (report.ReportType == ReportType.DeviceDetails || report.ReportType == ReportType.DeviceDetailsPdf)
                 {
                     DeviceDetailsReports.Add(ReportViewModel.FromModel(report));
                 }

@@ -35,8 +35,8 @@ namespace DalroNia.ViewModels.Popups
 			// Requires a "report" parameter holding a ReportViewModel; a missing key or another
 			// type throws here.
 			_report = (ReportViewModel)parameters["report"];
-			HasExcelExport = _report.ReportType == Models.ReportType.Excel;
-			HasPdfExport = _report.ReportType == Models.ReportType.Pdf;
+			HasExcelExport = _report.ReportType == Models.ReportType.Data;
+			HasPdfExport = _report.ReportType == Models.ReportType.DeviceDetails;
 		}
 		/// <summary>
 		/// The report and the action string go back together so the caller knows which report the
