@@ -1,5 +1,11 @@
 using System;
+using DalroNia.Device.Services;
+using DalroNia.Events;
 using DalroNia.Services;
+using DalroNia.Views;
+using DalroNia.Views.Calcs;
+using DalroNia.Views.Device;
+using DalroNia.Views.Popups;
 using Prism;
 using Prism.DryIoc;
 using Prism.Events;
@@ -41,6 +47,10 @@ namespace DalroNia
             // Loads the app-wide styles and templates before any page is shown.
             InitializeComponent();
 
+            _preferencesService = Container.Resolve<IPreferencesService>();
+            _eventAggregator = Container.Resolve<IEventAggregator>();
+            _eventAggregator.GetEvent<ChangeLanguageEvent>().Subscribe(RefreshCulture);
+
             await SetStartPage();
         }
 
@@ -49,6 +59,7 @@ namespace DalroNia
         /// </summary>
         private async void RefreshCulture(string obj)
         {
+            SetCulture();
             await SetStartPage();
         }
 
@@ -70,6 +81,38 @@ namespace DalroNia
 
             // Stored in UTC, and only after navigation has finished.
             _preferencesService.LastLaunchTime = DateTime.UtcNow;
+        }
+
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.RegisterSingleton<IDeviceBannerService, DeviceBannerService>();
+            containerRegistry.Register<IPreferencesService, PreferencesService>();
+            containerRegistry.Register<IStorageService, StorageService>();
+            containerRegistry.Register<IProfileService, ProfileService>();
+            containerRegistry.Register<IDiagnosticsService, DiagnosticsService>();
+            containerRegistry.Register<IReportsService, ReportsService>();
+
+            containerRegistry.RegisterForNavigation<NavigationPage>();
+            containerRegistry.RegisterForNavigation<MainMasterDetailPage>();
+            containerRegistry.RegisterForNavigation<MenuPage>();
+            containerRegistry.RegisterForNavigation<RegisterPage>();
+            containerRegistry.RegisterForNavigation<PrivacyPolicyPage>();
+            containerRegistry.RegisterForNavigation<SettingsPage>();
+            containerRegistry.RegisterForNavigation<ContactPage>();
+            containerRegistry.RegisterForNavigation<PdaSchemaPage>();
+            containerRegistry.RegisterForNavigation<AdpSchemaPage>();
+            containerRegistry.RegisterForNavigation<McuSchemaPage>();
+            containerRegistry.RegisterForNavigation<TemperaturePopup>();
+            containerRegistry.RegisterForNavigation<PressurePopup>();
+            containerRegistry.RegisterForNavigation<McuPopup>();
+            containerRegistry.RegisterForNavigation<PercentRhPopup>();
+            containerRegistry.RegisterForNavigation<PpmWPopup>();
+            containerRegistry.RegisterForNavigation<ConnectPage>();
+            containerRegistry.RegisterForNavigation<DevicePage>();
+            containerRegistry.RegisterForNavigation<GraphPage>();
+            containerRegistry.RegisterForNavigation<ReportsPage>();
+            containerRegistry.RegisterForNavigation<ReportPopup>();
+            containerRegistry.RegisterForNavigation<ReportViewPopup>();
         }
     }
 }

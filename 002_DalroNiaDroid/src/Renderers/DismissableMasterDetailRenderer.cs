@@ -1,3 +1,4 @@
+[assembly: Xamarin.Forms.ExportRenderer(typeof(DalroNia.Views.MainMasterDetailPage), typeof(DalroNia.Droid.Renderers.DismissableMasterDetailRenderer))]
 using Android.Content;
 using Android.Views;
 using Prism.Events;

@@ -1,3 +1,4 @@
+[assembly: Xamarin.Forms.ExportRenderer(typeof(DalroNia.Controls.LocalWebView), typeof(DalroNia.Droid.Renderers.LocalWebViewRenderer))]
 using Android.Content;
 using Android.Graphics;
 using Android.Views;
