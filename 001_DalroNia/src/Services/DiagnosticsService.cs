@@ -8,9 +8,6 @@ namespace DalroNia.Services
         private readonly IEventAggregator _eventAggregator;
 
 
-        /// <summary>
-        /// The event aggregator is stored but WriteLine does not use it.
-        /// </summary>
         public DiagnosticsService(IEventAggregator eventAggregator)
         {
             _eventAggregator = eventAggregator;
@@ -18,6 +15,7 @@ namespace DalroNia.Services
 
         public void WriteLine(string message)
         {
+            _eventAggregator.GetEvent<DiagnosticsEvent>().Publish(message);
         }
     }
 }
