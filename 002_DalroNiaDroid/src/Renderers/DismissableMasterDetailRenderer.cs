@@ -1,10 +1,11 @@
-[assembly: Xamarin.Forms.ExportRenderer(typeof(DalroNia.Views.MainMasterDetailPage), typeof(DalroNia.Droid.Renderers.DismissableMasterDetailRenderer))]
 using Android.Content;
 using Android.Views;
 using Prism.Events;
 using Prism.Ioc;
 using DalroNia.Events;
 using Xamarin.Forms.Platform.Android.AppCompat;
+
+[assembly: Xamarin.Forms.ExportRenderer(typeof(DalroNia.Views.MainMasterDetailPage), typeof(DalroNia.Droid.Renderers.DismissableMasterDetailRenderer))]
 
 namespace DalroNia.Droid.Renderers
 {

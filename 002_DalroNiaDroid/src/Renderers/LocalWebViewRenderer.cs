@@ -1,4 +1,3 @@
-[assembly: Xamarin.Forms.ExportRenderer(typeof(DalroNia.Controls.LocalWebView), typeof(DalroNia.Droid.Renderers.LocalWebViewRenderer))]
 using Android.Content;
 using Android.Graphics;
 using Android.Views;
@@ -7,6 +6,8 @@ using Xamarin.Forms.Platform.Android;
 using System.ComponentModel;
 using DalroNia.Controls;
 using System.Net;
+
+[assembly: Xamarin.Forms.ExportRenderer(typeof(DalroNia.Controls.LocalWebView), typeof(DalroNia.Droid.Renderers.LocalWebViewRenderer))]
 
 namespace DalroNia.Droid.Renderers
 {

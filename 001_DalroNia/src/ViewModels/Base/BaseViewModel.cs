@@ -5,7 +5,6 @@ using Prism.Navigation;
 using DalroNia.Events;
 using DalroNia.Services;
 using Xamarin.Forms;
-using Device = Xamarin.Forms.Device;
 
 namespace DalroNia.ViewModels.Base
 {
@@ -150,7 +149,7 @@ namespace DalroNia.ViewModels.Base
         {
             if (BackToMenu)
             {
-                Device.BeginInvokeOnMainThread(() => { NavigationService.NavigateAsync("/NavigationPage/MenuPage"); });
+                Xamarin.Forms.Device.BeginInvokeOnMainThread(() => { NavigationService.NavigateAsync("/NavigationPage/MenuPage"); });
             }
         }
 

@@ -5,7 +5,6 @@ using DalroNia.Resources;
 using DalroNia.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Device = Xamarin.Forms.Device;
 
 namespace DalroNia.ViewModels.Calcs
 {
@@ -93,7 +92,7 @@ namespace DalroNia.ViewModels.Calcs
             var convertedPressure = Conversions.FromPascals(pascals, pressureCode);
             // Sensor callbacks may arrive off the UI thread, and bound properties must be set on
             // the main thread.
-            Device.BeginInvokeOnMainThread(() =>
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
             {
                 AtmosphericPressure = new double?(pascals);
                 AtmosphericPressureLabel = Conversions.FormatValue(convertedPressure, pressureCode) + ' ' + Collections.UnitCodeLookup[pressureCode];
