@@ -264,6 +264,11 @@ namespace Android.Content
             lock (Registrations) Registrations.Add((context, receiver, filter.Action));
         }
 
+        public static void Clear()
+        {
+            lock (Registrations) Registrations.Clear();
+        }
+
         public static void Unregister(BroadcastReceiver receiver)
         {
             lock (Registrations)

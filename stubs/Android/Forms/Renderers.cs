@@ -1,6 +1,7 @@
 // Stand-in for Xamarin.Forms.Platform.Android: ExportRendererAttribute, FormsAppCompatActivity, the renderer bases the head derives from (WebViewRenderer, AppCompat.MasterDetailPageRenderer) and renderer creation by the Registrar.
 using System;
 using System.ComponentModel;
+using System.Linq;
 using Android.Content;
 using Android.Host;
 using Xamarin.Forms.Internals;
@@ -21,11 +22,16 @@ namespace Xamarin.Forms.Platform.Android
 {
     public class FormsAppCompatActivity : global::Android.App.Activity
     {
-        /// <summary>Shows the Forms application in this activity and starts it (Application.OnStart).</summary>
+        /// <summary>
+        /// Shows the Forms application in this activity and starts it (Application.OnStart). Every element that joins the
+        /// application's tree gets its platform (IsPlatformEnabled), as Android's renderers give it; alerts wait for that.
+        /// </summary>
         protected void LoadApplication(Application application)
         {
             if (application == null) throw new ArgumentNullException(nameof(application));
             Application.Current = application;
+            application.DescendantAdded += (sender, e) => { if (e.Element is VisualElement v) v.IsPlatformEnabled = true; };
+            foreach (var v in application.Descendants().OfType<VisualElement>()) v.IsPlatformEnabled = true;
             PhoneSystem.Post(application.SendStart);
             PhoneSystem.RaiseChanged();
         }

@@ -47,7 +47,7 @@ namespace Android.Host
     public static class PhoneSystem
     {
         private static readonly BlockingCollection<Action> Queue = new BlockingCollection<Action>();
-        private static readonly CancellationTokenSource ExitSource = new CancellationTokenSource();
+        private static CancellationTokenSource ExitSource = new CancellationTokenSource();
         private static readonly object Gate = new object();
         private static readonly List<Prompt> PromptList = new List<Prompt>();
         private static readonly List<string> NoticeList = new List<string>();
@@ -232,9 +232,14 @@ namespace Android.Host
 
         #region App lifecycle
 
-        /// <summary>Starts the head's launcher activity (the one with [Activity(MainLauncher = true)]) on the main thread.</summary>
+        /// <summary>
+        /// Starts the head's launcher activity (the one with [Activity(MainLauncher = true)]) on the main thread. After the
+        /// app has exited, this starts a new process of it: no activities, receivers, prompts or notices remain, and
+        /// RunMainLoop must be run again.
+        /// </summary>
         public static void Launch(Assembly head)
         {
+            if (HasExited) NewProcess();
             var type = head.GetTypes().FirstOrDefault(t => typeof(Activity).IsAssignableFrom(t) && !t.IsAbstract
                 && t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true)
                 ?? throw new InvalidOperationException($"{head.GetName().Name} has no activity with MainLauncher = true");
@@ -299,10 +304,28 @@ namespace Android.Host
             Exited?.Invoke();
         }
 
+        private static void NewProcess()
+        {
+            while (Queue.TryTake(out _))
+            {
+            }
+
+            lock (Gate)
+            {
+                Stack.Clear();
+                PromptList.Clear();
+                NoticeList.Clear();
+                ExitSource = new CancellationTokenSource();
+                HasExited = false;
+            }
+
+            Broadcasts.Clear();
+        }
+
         private static void Crash(Exception e)
         {
             Console.Error.WriteLine(e);
-            Show($"{Application.Context.PackageName} has stopped: {e.GetType().Name}: {e.Message}");
+            Show($"{AppManifest.Label} has stopped: {e.GetType().Name}: {e.Message}");
             Exit();
         }
 
