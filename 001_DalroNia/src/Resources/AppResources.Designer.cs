@@ -168,7 +168,7 @@ namespace DalroNia.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to at pressure.
+        ///   Looks up a localized string similar to at {0} {1}.
         /// </summary>
         public static string AtPressureLabel {
             get {
@@ -204,7 +204,7 @@ namespace DalroNia.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Battery (%).
+        ///   Looks up a localized string similar to Battery ({0}%).
         /// </summary>
         public static string BatteryLabel {
             get {
@@ -792,7 +792,7 @@ namespace DalroNia.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Minutes.
+        ///   Looks up a localized string similar to {0} Minutes.
         /// </summary>
         public static string MinutesLabel {
             get {
@@ -810,7 +810,7 @@ namespace DalroNia.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Molecular Weight.
+        ///   Looks up a localized string similar to Molecular Weight {0}.
         /// </summary>
         public static string MolecularWeightLabel {
             get {
@@ -1359,7 +1359,7 @@ namespace DalroNia.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Seconds.
+        ///   Looks up a localized string similar to {0} Seconds.
         /// </summary>
         public static string SecondsLabel {
             get {
@@ -1476,7 +1476,7 @@ namespace DalroNia.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Version.
+        ///   Looks up a localized string similar to Version {0}.
         /// </summary>
         public static string VersionNumberLabel {
             get {
