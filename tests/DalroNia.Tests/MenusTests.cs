@@ -46,5 +46,13 @@ namespace DalroNia.Tests
             Assert.Contains("[Picker] psig", settings);
             Assert.Contains("[Picker] °F", settings);
         }
+
+        [Fact]
+        public void AnAmbientTemperatureThatIsNotANumberIsMarkedOutOfRange()
+        {
+            var output = PhoneScript.Run(PhoneScript.NewDataDir(), "tap Skip\ntap Settings\ntap Calculations\ntype AmbientText abc");
+
+            Assert.Contains("OUT OF RANGE", PhoneScript.After(output, "type AmbientText"));
+        }
     }
 }

@@ -207,7 +207,7 @@ namespace DalroNia.ViewModels
 
         /// <summary>
         /// The value is stored in Celsius and shown in the selected unit with one decimal. Text
-        /// that does not parse is ignored and the old value is kept.
+        /// that does not parse marks the entry invalid and the old value is kept.
         /// </summary>
         public string AmbientText
         {
@@ -216,7 +216,8 @@ namespace DalroNia.ViewModels
             get => Conversions.FromCelsius(_ambientValue, _selectedTemperatureUnit.Id).ToString("0.0");
             set
             {
-                if (double.TryParse(value, out var result))
+                IsAmbientInvalid = !double.TryParse(value, out var result);
+                if (!IsAmbientInvalid)
                 {
                     AmbientValue = Conversions.ToCelsius(result, _selectedTemperatureUnit.Id);
                 }
