@@ -152,6 +152,7 @@ namespace Phone
                 case "pick": Pick(rest); break;
                 case "toggle": Toggle(string.Join(" ", rest)); break;
                 case "touch": Touch(rest); break;
+                case "swipe": Swipe(string.Join(" ", rest)); break;
                 case "png": Png(string.Join(" ", rest)); break;
                 case "back": PhoneSystem.Back(); break;
                 case "wait":
@@ -240,6 +241,20 @@ namespace Phone
                 canvas.SendTouch(SKTouchAction.Pressed, new SKPoint(x, y), 0, true);
                 canvas.SendTouch(SKTouchAction.Released, new SKPoint(x, y), 0, false);
             });
+        }
+
+        /// <summary>A swipe across the top tab view: left shows the next tab, right the previous one.</summary>
+        private void Swipe(string direction)
+        {
+            var step = direction == "left" ? 1 : direction == "right" ? -1 : 0;
+            if (step == 0) throw new PhoneException("usage: swipe left|right");
+            var shot = Look();
+            if (shot.TabViews.Count == 0) throw new PhoneException("there is nothing to swipe on the screen");
+            var top = shot.TabViews.Max(t => t.Layer);
+            var tabs = shot.TabViews.First(t => t.Layer == top).View;
+            var swiped = false;
+            RunApp(() => swiped = tabs.Swipe(step));
+            if (!swiped) throw new PhoneException("the view does not swipe " + direction);
         }
 
         private void Png(string file)

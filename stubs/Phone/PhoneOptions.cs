@@ -67,7 +67,7 @@ namespace Phone
         public const string Usage =
             "Phone [--data DIR] [--meter FILE.json]... [--barometer HPA] [--bluetooth on|off] [--screen WxH] [--no-internet]\n" +
             "      [--head HEAD.dll] [--manifest AndroidManifest.xml] [--assets DIR]\n" +
-            "commands: tap TEXT | type FIELD TEXT | pick PICKER ITEM | toggle SWITCH | touch X Y | png FILE | back | wait SECONDS | quit\n" +
+            "commands: tap TEXT | type FIELD TEXT | pick PICKER ITEM | toggle SWITCH | touch X Y | swipe left|right | png FILE | back | wait SECONDS | quit\n" +
             "          (quote a FIELD, PICKER or ITEM that has spaces if it is ambiguous: type \"First name\" John)";
     }
 }

@@ -12,6 +12,7 @@ using Android.Host;
 using Rg.Plugins.Popup.Services;
 using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
+using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms.Maps;
 
 namespace Phone
@@ -37,6 +38,7 @@ namespace Phone
         public readonly List<string> Lines = new List<string>();
         public readonly List<Target> Targets = new List<Target>();
         public readonly List<(SKCanvasView View, int Width, int Height, int Layer)> Canvases = new List<(SKCanvasView, int, int, int)>();
+        public readonly List<(TabView View, int Layer)> TabViews = new List<(TabView, int)>();
 
         public string Text => "=== screen ===" + Environment.NewLine + string.Concat(Lines.Select(l => l + Environment.NewLine));
 
@@ -324,6 +326,10 @@ namespace Phone
                 case SKCanvasView canvas:
                     Canvas(canvas, depth);
                     return;
+                case TabView tabs:
+                    _shot.TabViews.Add((tabs, _layer));
+                    WalkChildren(tabs, depth, tap);
+                    return;
                 case Map map:
                     var mapLines = map.ToString().Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
                     Line(depth, "[Map] " + (mapLines[0].StartsWith("Map: ") ? mapLines[0].Substring(5) : mapLines[0]));
@@ -431,7 +437,8 @@ namespace Phone
             foreach (var data in source)
             {
                 var item = data;
-                Action select = items is SelectableItemsView selectable ? () => Select(selectable, item) : (Action)null;
+                // An item of a list that selects nothing answers a tap only through the gestures in it.
+                Action select = items is SelectableItemsView selectable && selectable.SelectionMode != SelectionMode.None ? () => Select(selectable, item) : (Action)null;
                 var template = items.ItemTemplate;
                 if (template is DataTemplateSelector selector) template = selector.SelectTemplate(item, items);
                 if (template == null)

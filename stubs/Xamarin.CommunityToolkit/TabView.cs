@@ -97,7 +97,12 @@ namespace Xamarin.CommunityToolkit.UI.Views
         {
             var selected = SelectedItem;
             if (Content != selected)
+            {
+                // ContentView takes as its child only a view that has no parent yet.
+                if (selected != null)
+                    selected.Parent = null;
                 Content = selected;
+            }
 
             // ContentView clears the parent of the view it stops showing; keep every item ours.
             foreach (var item in TabItems)
