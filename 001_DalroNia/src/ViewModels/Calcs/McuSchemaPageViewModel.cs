@@ -121,9 +121,8 @@ namespace DalroNia.ViewModels.Calcs
 
             if (parameters.ContainsKey("requestType") && (RequestType)parameters["requestType"] == RequestType.Mcu)
             {
-                // Gas and molecular weight default to the saved preference; a gas returned from a
-                // popup overrides them below.
-                _gasName = Collections.GasTypeLookup[_preferencesService.Gas];
+                // Molecular weight defaults to the saved preference; a gas returned from a popup
+                // overrides it below.
                 var mw = Collections.MolecularWeights[_preferencesService.Gas];
 
                 // Gas Type was returned
@@ -145,14 +144,16 @@ namespace DalroNia.ViewModels.Calcs
                 // Ambient Temperature was returned
                 if (parameters.ContainsKey("ambient") && _lastCalcParameters != null)
                 {
-                    _ambientTemperature = (double)parameters["ambient"];
+                    // The popup returns the ambient in the preferred unit; it is kept in °C.
+                    _ambientTemperature = Conversions.ToCelsius((double)parameters["ambient"], _preferencesService.TemperatureUnit);
                     _lastCalcParameters.AmbientTemperature = _ambientTemperature.Value;
                     Calculate(_lastCalcParameters);
                     return;
                 }
 
                 // Reaching here means a new value was entered, so "units" and "value" must both be
-                // present or the casts throw.
+                // present or the casts throw. A new value starts from the saved gas.
+                _gasName = Collections.GasTypeLookup[_preferencesService.Gas];
                 var units = (string)parameters["units"];
                 var value = (double)parameters["value"];
 
@@ -195,8 +196,8 @@ namespace DalroNia.ViewModels.Calcs
         private void LoadList(string units, DewpointValues values)
         {
             var fDewpoint = values == null ? (double?)null : Conversions.CelsiusToFahrenheit(values.DewPointAtAtmospheric);
-            // The number is formatted with "degc" while the label uses the preferred unit code.
-            var ambA = (_ambientTemperature == null ? null : Conversions.FormatValue(_ambientTemperature ?? 0, "degc")) ?? "?";
+            // The ambient is kept in °C and shown in the preferred unit.
+            var ambA = (_ambientTemperature == null ? null : Conversions.FormatValue(Conversions.FromCelsius(_ambientTemperature ?? 0, _preferencesService.TemperatureUnit), "degc")) ?? "?";
             var ambientUnits = Collections.UnitCodeLookup[_preferencesService.TemperatureUnit];
 
             var resultDegC = ((values == null ? null : Conversions.FormatValue(values.DewPointAtAtmospheric, "degc")) ?? "?") + " °C Dewpoint";
