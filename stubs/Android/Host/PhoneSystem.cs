@@ -240,6 +240,10 @@ namespace Android.Host
         public static void Launch(Assembly head)
         {
             if (HasExited) NewProcess();
+            // As on Android, the app's documents folder (SpecialFolder.MyDocuments) is its internal files folder.
+            var files = Path.Combine(PackageDataDir, "files");
+            Directory.CreateDirectory(files);
+            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", files);
             var type = head.GetTypes().FirstOrDefault(t => typeof(Activity).IsAssignableFrom(t) && !t.IsAbstract
                 && t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true)
                 ?? throw new InvalidOperationException($"{head.GetName().Name} has no activity with MainLauncher = true");
