@@ -259,9 +259,13 @@ namespace Android.Content
     {
         private static readonly List<(Context context, BroadcastReceiver receiver, string action)> Registrations = new List<(Context, BroadcastReceiver, string)>();
 
+        /// <summary>A filter the receiver already has is not added again (Android logs "already registered").</summary>
         public static void Register(Context context, BroadcastReceiver receiver, IntentFilter filter)
         {
-            lock (Registrations) Registrations.Add((context, receiver, filter.Action));
+            lock (Registrations)
+            {
+                if (!Registrations.Contains((context, receiver, filter.Action))) Registrations.Add((context, receiver, filter.Action));
+            }
         }
 
         public static void Clear()
