@@ -239,8 +239,8 @@ namespace DalroNia.ViewModels.Device
 
         private void _bluetoothService_DeviceStateChanged(object sender, DeviceState e)
         {
-            // CanDisconnect is not refreshed here, only CanConnect and IsConnected.
             this.RaisePropertyChanged("CanConnect");
+            this.RaisePropertyChanged("CanDisconnect");
             this.RaisePropertyChanged("IsConnected");
 
             if (e == DeviceState.Connected)
@@ -811,8 +811,8 @@ namespace DalroNia.ViewModels.Device
         private void OnConnected()
         {
             // OnConnected can be reached from both page navigation and the state event. This guard
-            // stops a second initialisation while one runs or polling is active.
-            if (_isInitialising || _bluetoothService.IsPolling)
+            // stops a second initialisation while one runs.
+            if (_isInitialising)
             {
                 return;
             }
@@ -832,6 +832,16 @@ namespace DalroNia.ViewModels.Device
                         // example, "DalroNia-0042" becomes "-0042".
                         Title = serialNumber.StartsWith("dalronia", StringComparison.CurrentCultureIgnoreCase) ? serialNumber.Substring(9) : serialNumber;
                     });
+                }
+
+                // A page opened while polling runs (from the banner, or under the graph) shows what
+                // the connect read, without a second initialisation.
+                if (_bluetoothService.IsPolling)
+                {
+                    _settings = _bluetoothService.Settings;
+                    _calCert = _bluetoothService.CalCert;
+                    _isInitialising = false;
+                    return;
                 }
 
                 // load device data
