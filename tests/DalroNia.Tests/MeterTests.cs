@@ -29,5 +29,18 @@ namespace DalroNia.Tests
             Assert.Contains("[Button] Connect", disconnected);
             Assert.DoesNotContain("[Button] Disconnect", disconnected);
         }
+
+        [Fact]
+        public void AMeterThatStopsAnsweringLeavesTheAppRunningAndOffersConnect()
+        {
+            var data = PhoneScript.NewDataDir();
+            var silent = Path.Combine(data, "silent.json");
+            File.WriteAllText(silent, "{\"stopAnsweringAfterPolls\": 1," + File.ReadAllText(Meter("meter-ppmv.json")).TrimStart().Substring(1));
+
+            var output = PhoneScript.Run(data, ToTheMeter + "wait 8", "--meter", silent);
+
+            Assert.DoesNotContain("has stopped", output);
+            Assert.Contains("[Button] Connect", PhoneScript.After(output, "wait 8"));
+        }
     }
 }

@@ -197,7 +197,12 @@ namespace DalroNia.ViewModels.Device
 
         private void OnDiagnosticsEvent(string message)
         {
-            this.DebugMessage = message;
+            // Messages arrive on the Bluetooth threads, while the UI thread reads the text, so the
+            // append runs on the UI thread.
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
+            {
+                this.DebugMessage = message;
+            });
         }
 
         private void InitialiseBluetooth()
