@@ -351,7 +351,7 @@ namespace Phone
             return words;
         }
 
-        private static readonly FieldInfo IsFocusedKey = typeof(VisualElement).GetField("IsFocusedPropertyKey", BindingFlags.NonPublic | BindingFlags.Static);
+        private static readonly FieldInfo IsFocusedKey = typeof(VisualElement).GetField("IsFocusedPropertyKey", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static);
 
         /// <summary>Focus as the platform reports it (Focused/Unfocused events), the way a renderer sets it.</summary>
         private static void SetFocused(VisualElement element, bool focused)
