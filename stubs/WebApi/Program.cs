@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 
 namespace WebApi
@@ -72,8 +73,9 @@ namespace WebApi
                     : Results.File(xlsx, DataReport.ContentType, fileName);
             });
 
+            app.Start();
             Console.WriteLine("WebApi listening on http://127.0.0.1:" + port + " (data: " + Path.GetFullPath(dataDir) + ")");
-            app.Run();
+            app.WaitForShutdown();
             return 0;
         }
 
