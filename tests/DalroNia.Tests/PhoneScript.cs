@@ -52,5 +52,29 @@ namespace DalroNia.Tests
             var next = output.IndexOf("\n> ", start + 2, StringComparison.Ordinal);
             return next < 0 ? output.Substring(start) : output.Substring(start, next - start);
         }
+
+        /// <summary>Runs f while the web service stand-in listens on the app's port with the given key.</summary>
+        public static string WithWebApi(string key, string dataDir, Func<string> f)
+        {
+            var info = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, WorkingDirectory = AppContext.BaseDirectory };
+            foreach (var arg in new[] { Path.Combine(AppContext.BaseDirectory, "WebApi.dll"), "--port", "5080", "--key", key, "--data", dataDir })
+            {
+                info.ArgumentList.Add(arg);
+            }
+            using (var process = Process.Start(info))
+            {
+                try
+                {
+                    if (!(process.StandardOutput.ReadLine() ?? "").StartsWith("WebApi listening")) throw new InvalidOperationException("the web service stand-in did not start");
+                    _ = process.StandardOutput.ReadToEndAsync();
+                    return f();
+                }
+                finally
+                {
+                    process.Kill(true);
+                    process.WaitForExit();
+                }
+            }
+        }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using Xunit;
 
@@ -15,7 +14,7 @@ namespace DalroNia.Tests
         public void ANewUserRegistersWithTheWebServiceAndGoesOnToTheMenu()
         {
             var web = PhoneScript.NewDataDir();
-            var output = WithWebApi("dalronia-register", web, () => PhoneScript.Run(PhoneScript.NewDataDir(), "toggle \"Read Privacy Policy\"\n" + Form + "\ntap OK"));
+            var output = PhoneScript.WithWebApi("dalronia-register", web, () => PhoneScript.Run(PhoneScript.NewDataDir(), "toggle \"Read Privacy Policy\"\n" + Form + "\ntap OK"));
 
             Assert.Contains("(prompt) SADP+ Registration: Thank you for registering", PhoneScript.After(output, "wait 3"));
             Assert.Contains("[Label] Version 1.0", PhoneScript.After(output, "tap OK"));
@@ -27,7 +26,7 @@ namespace DalroNia.Tests
         [Fact]
         public void AnInvalidFormIsNotSentAndARefusedRegistrationShowsTheFailure()
         {
-            var output = WithWebApi("not-the-app-key", PhoneScript.NewDataDir(), () => PhoneScript.Run(PhoneScript.NewDataDir(),
+            var output = PhoneScript.WithWebApi("not-the-app-key", PhoneScript.NewDataDir(), () => PhoneScript.Run(PhoneScript.NewDataDir(),
                 "type \"First Name\" \"\"\ntype Email bob@\ntoggle \"Read Privacy Policy\"\ntap Register\n" + Form));
 
             var first = output.IndexOf("> tap Register", StringComparison.Ordinal);
@@ -50,29 +49,6 @@ namespace DalroNia.Tests
             Assert.Contains(Shown, PhoneScript.After(output, "tap \"Privacy Policy\""));
             Assert.Equal(2, output.Split("[Web]").Length - 1);
             Assert.Contains("[Page] Contact", PhoneScript.After(output, "tap Close"));
-        }
-
-        /// <summary>Runs f while the web service stand-in listens on the app's port with the given key.</summary>
-        private static string WithWebApi(string key, string dataDir, Func<string> f)
-        {
-            var info = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, WorkingDirectory = AppContext.BaseDirectory };
-            foreach (var arg in new[] { Path.Combine(AppContext.BaseDirectory, "WebApi.dll"), "--port", "5080", "--key", key, "--data", dataDir })
-            {
-                info.ArgumentList.Add(arg);
-            }
-            using (var process = Process.Start(info))
-            {
-                try
-                {
-                    Assert.StartsWith("WebApi listening", process.StandardOutput.ReadLine());
-                    return f();
-                }
-                finally
-                {
-                    process.Kill(true);
-                    process.WaitForExit();
-                }
-            }
         }
     }
 }

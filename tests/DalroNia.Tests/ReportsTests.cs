@@ -1,10 +1,7 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net.Sockets;
 using System.Text.RegularExpressions;
-using System.Threading;
 using ClosedXML.Excel;
 using Xunit;
 
@@ -27,13 +24,9 @@ namespace DalroNia.Tests
         public void LoggedDataIsSavedAsXmlListedViewedAndExportedToExcel()
         {
             var data = PhoneScript.NewDataDir();
-            string output;
-            using (new WebService())
-            {
-                output = PhoneScript.Run(data, Register + ConnectMeter
-                    + "tap Start logging\ntap Yes\ntap Allow\nwait 5\ntap Stop logging\ntap OK\n" + OpenReports
-                    + "tap Device data\ntap .xml\ntap View\ntap Close\ntap .xml\ntap Export to Excel\nwait 2\ntap .xlsx\ntap View", Meter);
-            }
+            var output = PhoneScript.WithWebApi("dalronia-register", PhoneScript.NewDataDir(), () => PhoneScript.Run(data, Register + ConnectMeter
+                + "tap Start logging\ntap Yes\ntap Allow\nwait 5\ntap Stop logging\ntap OK\n" + OpenReports
+                + "tap Device data\ntap .xml\ntap View\ntap Close\ntap .xml\ntap Export to Excel\nwait 2\ntap .xlsx\ntap View", Meter));
 
             Assert.Contains("The device report was successfully uploaded", PhoneScript.After(output, "tap Stop logging"));
             Assert.Matches(@"SN00117\n  \[Label\] \d+/\d+/\d{4} \d\d:\d\d\n  \[Label\] .*/SN00117_\d{8}_\d{6}\.xml", PhoneScript.After(output, "tap Device data"));
@@ -55,15 +48,11 @@ namespace DalroNia.Tests
         public void DeviceDetailsAskToRegisterFirstThenAreSavedListedSharedDeletedAndExportedToTheDocument()
         {
             var data = PhoneScript.NewDataDir();
-            string output;
-            using (new WebService())
-            {
-                output = PhoneScript.Run(data, "tap Skip\n" + ConnectMeter + "tap New device info report\ntap Yes\n" + Register
-                    + "tap New device info report\ntap Yes\ntap Allow\nwait 2\ntap OK\ntap New device info report\nwait 2\ntap OK\n" + OpenReports
-                    + "tap Device info\ntap .txt\ntap View\ntap Close\ntap .txt\ntap Share\n"
-                    + "tap .txt\ntap Delete\ntap Cancel\ntap .txt\ntap Delete\ntap OK\n"
-                    + "tap .txt\ntap Export to PDF\nwait 2\ntap .html\ntap View", Meter);
-            }
+            var output = PhoneScript.WithWebApi("dalronia-register", PhoneScript.NewDataDir(), () => PhoneScript.Run(data, "tap Skip\n" + ConnectMeter + "tap New device info report\ntap Yes\n" + Register
+                + "tap New device info report\ntap Yes\ntap Allow\nwait 2\ntap OK\ntap New device info report\nwait 2\ntap OK\n" + OpenReports
+                + "tap Device info\ntap .txt\ntap View\ntap Close\ntap .txt\ntap Share\n"
+                + "tap .txt\ntap Delete\ntap Cancel\ntap .txt\ntap Delete\ntap OK\n"
+                + "tap .txt\ntap Export to PDF\nwait 2\ntap .html\ntap View", Meter));
             var stopped = PhoneScript.Run(data, OpenReports + "tap Device info\ntap .txt\ntap Export to PDF\nwait 3");
 
             Assert.Contains("(prompt) : Select Reports and enter the Connect screen to enable this item. [No] [Yes]", output);
@@ -85,41 +74,5 @@ namespace DalroNia.Tests
 
         private static string Downloads(string data) =>
             Path.Combine(data, "storage", "emulated", "0", "Android", "data", "com.pelrano.dalronia", "files", "Download");
-
-        /// <summary>WebApi from the test output, started on the app's address with its register key; disposing stops it.</summary>
-        private sealed class WebService : IDisposable
-        {
-            private readonly Process _process;
-
-            public WebService()
-            {
-                var info = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = AppContext.BaseDirectory };
-                foreach (var arg in new[] { Path.Combine(AppContext.BaseDirectory, "WebApi.dll"), "--port", "5080", "--key", "dalronia-register", "--data", PhoneScript.NewDataDir() })
-                {
-                    info.ArgumentList.Add(arg);
-                }
-                _process = Process.Start(info);
-                _process.BeginOutputReadLine();
-                _process.BeginErrorReadLine();
-                for (int i = 0; i < 100 && !_process.HasExited; i++)
-                {
-                    try
-                    {
-                        using (new TcpClient("127.0.0.1", 5080)) return;
-                    }
-                    catch (SocketException)
-                    {
-                        Thread.Sleep(100);
-                    }
-                }
-            }
-
-            public void Dispose()
-            {
-                _process.Kill(true);
-                _process.WaitForExit();
-                _process.Dispose();
-            }
-        }
     }
 }
