@@ -55,7 +55,7 @@ namespace DalroNia
         }
 
         /// <summary>
-        /// The argument is ignored; it only rebuilds the start page.
+        /// The argument is ignored; it applies the saved culture and rebuilds the start page.
         /// </summary>
         private async void RefreshCulture(string obj)
         {
