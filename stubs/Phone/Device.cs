@@ -158,7 +158,12 @@ namespace Phone
                 case "wait":
                     if (rest.Count != 1 || !double.TryParse(rest[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var seconds))
                         throw new PhoneException("usage: wait SECONDS");
-                    Thread.Sleep(TimeSpan.FromSeconds(seconds));
+                    // The screen is drawn on while the user waits, so a page put on it meanwhile appears then.
+                    for (var clock = Stopwatch.StartNew(); clock.Elapsed < TimeSpan.FromSeconds(seconds); Thread.Sleep(100))
+                    {
+                        try { Look(); }
+                        catch (PhoneException) { }
+                    }
                     break;
                 case "quit": Dispose(); return "";
                 default: throw new PhoneException("unknown command '" + verb + "'");

@@ -1,30 +1,35 @@
 using System;
 using System.IO;
+using SkiaSharp;
 using Xunit;
 
 namespace DalroNia.Tests
 {
     public class MeterTests
     {
-        private const string ToTheMeter = "tap Skip\ntap Instrument\ntap Connect\ntap Yes\ntap Allow\ntap 0117\ntap Connect\n";
+        private const string ToTheMeter = "tap Skip\ntap Instrument\ntap Connect\ntap Yes\ntap Allow\nwait 2\ntap 0117\ntap Connect\n";
 
         private static string Meter(string name) => Path.Combine(AppContext.BaseDirectory, name);
 
         [Fact]
-        public void ConnectShowsLiveReadingsTheBannerLeadsBackToThemAndDisconnectLeavesConnect()
+        public void PairingAndConnectingShowsLiveReadingsGaugeAndDiagnosticsTheBannerLeadsBackAndDisconnectLeavesConnect()
         {
-            var output = PhoneScript.Run(PhoneScript.NewDataDir(),
-                ToTheMeter + "wait 2\ntap Menu\ntap Settings\ntap device_toolbar_icon.png\ntap ppm(V)\nwait 2.5\ntap Disconnect\nwait 3",
-                "--meter", Meter("meter-ppmv.json"), "--meter", Meter("meter-dewpoint.json"));
+            var data = PhoneScript.NewDataDir();
+            var gauge = Path.Combine(data, "gauge.png");
+            var output = PhoneScript.Run(data,
+                ToTheMeter.Replace("0117", "0042") + $"wait 12\npng {gauge}\ntap Menu\ntap Settings\ntap device_toolbar_icon.png\ntap °C\nwait 2.5\ntap Disconnect\nwait 3",
+                "--meter", Meter("meter-dewpoint.json"), "--meter", Meter("meter-ppmv.json"));
 
-            var reading = PhoneScript.After(output, "wait 2\n");
-            Assert.Contains("[Page] 0117", reading);
-            Assert.Contains("[Label] ppm(V)", reading);
-            Assert.Contains("[Label] -24.1 °C", reading);
-            Assert.Contains("[Label] Battery (64%)", PhoneScript.After(output, "tap device_toolbar_icon.png"));
-            var back = PhoneScript.After(output, "wait 2.5");
-            Assert.Contains("[Page] 0117", back);
-            Assert.Contains("[Label] -24.1 °C", back);
+            var reading = PhoneScript.After(output, "wait 12\n");
+            Assert.Contains("[Page] 0042", reading);
+            Assert.Matches(@"\[Label\] -4\d\.\d\n  \[Label\] °C\n  \[Label\] at ambient pressure\n  \[Label\] \d+\.\d\d ppm\(V\)", reading);
+            Assert.Contains("SADPminiDevice::ReadCalibrationCert() : Got 3rd Packet / SADPminiDevice::PollingRead() #1", reading);
+            using (var bitmap = SKBitmap.Decode(gauge))
+            {
+                Assert.Contains(SKColors.Red, bitmap.Pixels);
+            }
+            Assert.Contains("[Label] Battery (86%)", PhoneScript.After(output, "tap device_toolbar_icon.png"));
+            Assert.Contains("[Page] 0042", PhoneScript.After(output, "wait 2.5"));
             var disconnected = PhoneScript.After(output, "wait 3");
             Assert.Contains("[Button] Connect", disconnected);
             Assert.DoesNotContain("[Button] Disconnect", disconnected);

@@ -28,6 +28,9 @@ namespace DalroNia.Tests
                 + "tap Start logging\ntap Yes\ntap Allow\nwait 5\ntap Stop logging\ntap OK\n" + OpenReports
                 + "tap Device data\ntap .xml\ntap View\ntap Close\ntap .xml\ntap Export to Excel\nwait 2\ntap .xlsx\ntap View", Meter));
 
+            var reading = PhoneScript.After(output, "wait 3");
+            Assert.Contains("[Label] ppm(V)", reading);
+            Assert.Contains("[Label] -24.1 °C", reading);
             Assert.Contains("The device report was successfully uploaded", PhoneScript.After(output, "tap Stop logging"));
             Assert.Matches(@"SN00117\n  \[Label\] \d+/\d+/\d{4} \d\d:\d\d\n  \[Label\] .*/SN00117_\d{8}_\d{6}\.xml", PhoneScript.After(output, "tap Device data"));
             Assert.Contains("[Label] <?xml version=\"1.0\" encoding=\"utf-8\"?> / <Log", output);
