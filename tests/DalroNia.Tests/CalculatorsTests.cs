@@ -17,7 +17,7 @@ namespace DalroNia.Tests
 {
     // The calculator pages as they join their popups: a popup's GoBackAsync parameters go to the page's
     // OnNavigatedTo. Expected values from published humidity tables (frost point -40 °C: 12.84 Pa,
-    // 127 ppm(V) at 1 atm; -20 °C: 103.3 Pa, 1019 ppm(V)); the app counts 1 bar as 1 atm (101325 Pa).
+    // 127 ppm(V) at 1 atm; -20 °C: 103.3 Pa, 1019 ppm(V)); 1 bar is 100000 Pa, a gauge reading adds 101325 Pa.
     public class CalculatorsTests
     {
         private readonly Navigation _navigation = new Navigation();
@@ -30,16 +30,19 @@ namespace DalroNia.Tests
             PhoneSystem.ManifestPath = Path.Combine(AppContext.BaseDirectory, "AndroidManifest.xml");
         }
 
-        [Fact]
-        public void PressureDewpointOfMinus40At7BargIsAboutMinus57Atmospheric()
+        [Theory]
+        [InlineData(false, 16.05)]
+        [InlineData(true, 16.5)]
+        public void PressureDewpointOfMinus40At7BargIsAboutMinus57Atmospheric(bool naturalGas, double ppmV)
         {
+            _preferences.NaturalGas = naturalGas;
             var page = new PdaSchemaPageViewModel(_navigation, _preferences, new DeviceBannerService(), new EventAggregator(), new Upright()) { Drawing = _drawing };
 
             page.OnNavigatedTo(Temperature("-40", DewpointType.Line));
             page.OnNavigatedTo(Pressure("7"));
 
             Assert.InRange(_drawing.Dewpoint, -58.0, -56.0);
-            Assert.InRange(_drawing.PpmV, 15.5, 16.2);
+            Assert.InRange(_drawing.PpmV, ppmV - 0.1, ppmV + 0.1);
         }
 
         [Fact]
@@ -91,6 +94,16 @@ namespace DalroNia.Tests
 
             Assert.Equal("3.2 % RH @ 77.0 °F", page.Results.Single(r => r.UnitCode == "%rh").Text);
             Assert.Equal("9000 ppm (W) in Hydrogen", page.Results.Single(r => r.UnitCode == "ppmw").Text);
+        }
+
+        [Fact]
+        public void TheGasPopupOffersTheFirstGasWhenTheSavedGasIsNotListed()
+        {
+            _preferences.Gas = "methane";
+            var gas = new PpmWPopupViewModel(_navigation, _preferences);
+            gas.OnNavigatedTo(new NavigationParameters { { "key", "ppmw" }, { "units", "ppmw" } });
+
+            Assert.Equal("air", Accept(gas.AcceptCommand)["gas"]);
         }
 
         private INavigationParameters Temperature(string text, DewpointType type)

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using SkiaSharp;
 using Xunit;
 
@@ -33,6 +35,37 @@ namespace DalroNia.Tests
             var disconnected = PhoneScript.After(output, "wait 3");
             Assert.Contains("[Button] Connect", disconnected);
             Assert.DoesNotContain("[Button] Disconnect", disconnected);
+        }
+
+        [Fact]
+        public void AMeterReportingPpmWShowsItsOwnValue()
+        {
+            var data = PhoneScript.NewDataDir();
+            var ppmw = Path.Combine(data, "ppmw.json");
+            File.WriteAllText(ppmw, File.ReadAllText(Meter("meter-ppmv.json")).Replace("\"units\": 2,", "\"units\": 3,"));
+
+            var output = PhoneScript.Run(data, ToTheMeter + "wait 4", "--meter", ppmw);
+
+            Assert.Matches(@"\[Label\] (98|99|100|101|102)\.\d\d\n  \[Label\] ppm\(W\)", PhoneScript.After(output, "wait 4"));
+        }
+
+        [Fact]
+        public void TheGraphLineEndsAtTheLatestReadingOnTheRightEdge()
+        {
+            var data = PhoneScript.NewDataDir();
+            var rising = Path.Combine(data, "rising.json");
+            var readings = "\"readings\": [" + string.Join(", ", Enumerable.Range(1, 40)) + "]";
+            File.WriteAllText(rising, new Regex(@"""readings"": \[[^\]]*\]").Replace(File.ReadAllText(Meter("meter-ppmv.json")), readings, 1));
+            var graph = Path.Combine(data, "graph.png");
+
+            var output = PhoneScript.Run(data, ToTheMeter + $"wait 2\ntap Graph display\nwait 4\npng {graph}", "--meter", rising);
+
+            Assert.Contains("[Page] SAPD device data graph", PhoneScript.After(output, "wait 4"));
+            using (var bitmap = SKBitmap.Decode(graph))
+            {
+                var top = Enumerable.Range(0, bitmap.Height).First(y => bitmap.GetPixel(bitmap.Width - 4, y) is var p && p.Red > 200 && p.Green < 100);
+                Assert.InRange(top, 0, bitmap.Height / 20);
+            }
         }
 
         [Fact]

@@ -266,9 +266,9 @@ namespace DalroNia.Controls
             // Calculate scale factors
             float xScale = (float)(XScaleMax.Value - XScaleMin.Value).TotalSeconds;
             float yScale = (float)YScaleMax.Value - (float)YScaleMin.Value;
-            // Plot width subtracts one grid while the axes start two grids in, so the line's
-            // extent differs from the axis length.
-            float width = bounds.Width - _gridSize;
+            // The plot spans the axes: from the x origin to the right edge, and from the top to
+            // the y origin.
+            float width = bounds.Width - _xOrigin;
             float height = bounds.Height - _gridSize;
             float scaleFactorX = width / xScale;
             float scaleFactorY = height / yScale;

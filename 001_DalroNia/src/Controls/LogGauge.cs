@@ -179,7 +179,9 @@ namespace DalroNia.Controls
             var maxR = (int)Math.Ceiling(Math.Log10(ScaleMax));
             // ScaleMin 1 and ScaleMax 1000 give minR 0, maxR 3 and _yRange 3, so the decades are
             // 1, 10 and 100, each yIncreaseWidth wide. At width 480 that is 160 px per decade.
-            var minR = (int)Math.Floor(Math.Log10(ScaleMin));
+            // A minimum and maximum on the same power of ten, such as 100 and 100, still get the
+            // decade below it.
+            var minR = Math.Min((int)Math.Floor(Math.Log10(ScaleMin)), maxR - 1);
             _yRange = maxR - minR;
             // bounds.Width and _yRange are both ints, so this width is a whole number of pixels
             // and any remainder is left unused at the right edge.
@@ -278,6 +280,11 @@ namespace DalroNia.Controls
             else if (scale <= 1500000)
             {
                 interval = 100000;
+            }
+            else
+            {
+                // Larger spans keep the bands' rule: about ten to a hundred major ticks.
+                interval = (int)Math.Pow(10, Math.Ceiling(Math.Log10(scale / 15)));
             }
 
             // The ends are widened to whole intervals. ScaleMin 3 and ScaleMax 97 become 0 and

@@ -25,8 +25,10 @@ namespace DalroNia.Controls
             var control = (NumberPad)bindable;
             var newDoubleValue = (double)newValue;
 
-            // Any change to Value, bound or typed, rewrites the display text, so what the view
-            // model shows always follows the property.
+            // A change to Value, bound or typed, rewrites the display text, so what the view model
+            // shows follows the property; text that already reads as the value, such as "1." for
+            // 1, is kept so the entry can go on.
+            if (double.TryParse(control.Display, out var shown) && shown == newDoubleValue) return;
             control.Display = newDoubleValue.ToString();
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Prism.Commands;
 using Prism.Mvvm;
 using Xamarin.CommunityToolkit.ObjectModel;
@@ -106,10 +107,12 @@ namespace DalroNia.Controls
         private void DecimalPlace()
         {
             PreDisplay();
-            if (_display.Contains("."))
+            // The culture's separator, so that Parse reads it as the decimal point.
+            var separator = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
+            if (_display.Contains(separator))
                 return;
 
-            Display += ".";
+            Display += separator;
         }
 
         // Back Space - aka delete

@@ -78,14 +78,14 @@ namespace DalroNia.Drawing
         }
 
         /// <summary>
-        /// Matches the exact type or a direct subclass only; a grandchild of T is skipped.
+        /// Matches T and every type derived from it.
         /// </summary>
         protected IEnumerable<T> GetAll<T>() where T : IDrawable
         {
             var target = typeof(T);
 
             return Drawables
-                .Where(d => d.GetType() == target || d.GetType().BaseType == target)
+                .Where(d => target.IsAssignableFrom(d.GetType()))
                 .Select(d => (T)d);
         }
 
@@ -375,8 +375,8 @@ namespace DalroNia.Drawing
 
                 using (Stream stream = GetType().GetTypeInfo().Assembly.GetManifestResourceStream(name))
                 {
-                    var bitmap = SKBitmap.Decode(stream);
-                    canvas.DrawBitmap(bitmap, bounds);
+                    using (var bitmap = SKBitmap.Decode(stream))
+                        canvas.DrawBitmap(bitmap, bounds);
                 }
             });
         }

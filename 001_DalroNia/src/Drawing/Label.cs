@@ -139,7 +139,7 @@ namespace DalroNia.Drawing
             canvas.DrawRect(bounds, _borderPaint);
             // The baseline sits half the text size below the middle, which roughly centres the
             // glyphs vertically.
-            canvas.DrawText(Text, new SKPoint(GetTextXPosition(bounds, _textPaint.TextAlign), bounds.MidY + _textSize / 2), _textPaint);
+            canvas.DrawText(Text ?? string.Empty, new SKPoint(GetTextXPosition(bounds, _textPaint.TextAlign), bounds.MidY + _textSize / 2), _textPaint);
         }
     }
 }

@@ -295,7 +295,7 @@ namespace DalroNia.Models {
                 dewPointAtAtmospheric = Calc_MagnusDPC(vapourPressure);
             }
             else {
-                dewPointAtAtmospheric = Calc_BucacekDPC(vapourPressure, pressure);
+                dewPointAtAtmospheric = Calc_BucacekDPC(vapourPressure, barometerPressure ?? AtmosphericPressure);
             }
 
             var ppmVolume = 1000000 * vapourPressure / (barometerPressure ?? AtmosphericPressure);
@@ -349,7 +349,7 @@ namespace DalroNia.Models {
                     vapourPressure = GetVaporPressureFromPpmV(value);
                     break;
                 case "ppmw":
-                    vapourPressure = GetVaporPressureFromPpmV(value);
+                    vapourPressure = GetVaporPressureFromPpmV(value * molecularWeight / 18);
                     break;
                 case "mgm3":
                     vapourPressure = GetVaporPressureFromMgM3(value);
@@ -358,22 +358,22 @@ namespace DalroNia.Models {
                     vapourPressure = GetVaporPressureFromLbMmscf(value);
                     break;
                 case "ppbv":
-                    vapourPressure = GetVaporPressureFromPpmV(value);
+                    vapourPressure = GetVaporPressureFromPpmV(value / 1000);
                     break;
                 case "pa":
                     vapourPressure = value;
                     break;
                 case "%rh":
-                    vapourPressure = value;
+                    vapourPressure = value / 100 * (naturalGas ? Calc_BuckacekVP(ambientTemperature) : Calc_MagnusVP(ambientTemperature));
                     break;
                 case "grainslb":
-                    vapourPressure = value;
-                    break;
-                case "lbslb":
                     vapourPressure = GetVaporPressureFromGrainsLb(value, barometerPressure ?? AtmosphericPressure);
                     break;
-                case "gkg":
+                case "lbslb":
                     vapourPressure = GetVaporPressureFromLbsLb(value, barometerPressure ?? AtmosphericPressure);
+                    break;
+                case "gkg":
+                    vapourPressure = GetVaporPressureFromLbsLb(value / 1000, barometerPressure ?? AtmosphericPressure);
                     break;
             }
 

@@ -177,18 +177,18 @@ namespace DalroNia.Models
         }
 
         /// <summary>
-        /// Bar values are scaled by 101325, the Pa in one standard atmosphere, and gauge units add
-        /// one atmosphere (1 barg or 14.7 psig) before scaling; 1 barg gives 202650 Pa.
+        /// One bar is 100000 Pa, and gauge units add one standard atmosphere (101325 Pa, or
+        /// 14.7 psig before scaling); 1 barg gives 201325 Pa.
         /// </summary>
         public static Dictionary<string, Func<double, double>> ConvertToPascals { get; } = new Dictionary<string, Func<double, double>>
         {
             {"bara", (bara) =>
             {
-                return bara * 101325;
+                return bara * 100000;
             } },
             {"barg", (barg) =>
             {
-                return (barg + 1) * 101325;
+                return barg * 100000 + 101325;
             } },
             {"psia", (psia) =>
             {
@@ -210,17 +210,17 @@ namespace DalroNia.Models
 
         /// <summary>
         /// Each entry is the exact inverse of its ConvertToPascals entry, so a round trip returns
-        /// the input; 202650 Pa gives 1 barg.
+        /// the input; 201325 Pa gives 1 barg.
         /// </summary>
         public static Dictionary<string, Func<double, double>> ConvertFromPascals { get; } = new Dictionary<string, Func<double, double>>
         {
             {"bara", (bara) =>
             {
-                return bara / 101325;
+                return bara / 100000;
             } },
             {"barg", (barg) =>
             {
-                return (barg / 101325) - 1;
+                return (barg - 101325) / 100000;
             } },
             {"psia", (psia) =>
             {

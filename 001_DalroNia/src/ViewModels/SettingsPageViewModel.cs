@@ -105,13 +105,12 @@ namespace DalroNia.ViewModels
                 if (_useDeviceBarometer == value) return;
 
                 // Turning the barometer on only sticks if Enable succeeds. On failure the switch
-                // stays off and HasChanges is set false, which also clears any earlier unsaved
-                // change.
+                // stays off and HasChanges keeps any earlier unsaved change.
                 if (value)
                 {
                     var valid = BarometerViewModel.Enable(overridePreferences: true);
                     _useDeviceBarometer = valid;
-                    HasChanges = valid;
+                    HasChanges |= valid;
                 }
                 else
                 {

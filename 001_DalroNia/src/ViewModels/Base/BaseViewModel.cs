@@ -155,6 +155,7 @@ namespace DalroNia.ViewModels.Base
 
         public override void Destroy()
         {
+            _deviceBannerService.PropertyChanged -= _deviceBannerService_PropertyChanged;
             base.Destroy();
         }
     }

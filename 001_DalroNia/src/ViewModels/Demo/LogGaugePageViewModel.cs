@@ -38,10 +38,8 @@ namespace DalroNia.ViewModels.Demo
             get => _scaleMin;
             set
             {
-                // The bound setters ignore changes smaller than 0.1, so with these defaults (all
-                // below 0.1) any new value within 0.1 of the old one is dropped. For example,
-                // 0.001 to 0.05 is not applied.
-                if(Math.Abs(_scaleMin - value) < 0.1)
+                // The bound setters, like ScaleValue, ignore only an unchanged value.
+                if(_scaleMin == value)
                     return;
                 _scaleMin = value;
                 RaisePropertyChanged(nameof(ScaleMin));
@@ -53,7 +51,7 @@ namespace DalroNia.ViewModels.Demo
             get => _scaleMax;
             set
             {
-                if(Math.Abs(_scaleMax - value) < 0.1)
+                if(_scaleMax == value)
                     return;
                 _scaleMax = value;
                 RaisePropertyChanged(nameof(ScaleMax));
@@ -65,7 +63,7 @@ namespace DalroNia.ViewModels.Demo
             get => _rangeMin;
             set
             {
-                if(Math.Abs(_rangeMin - value) < 0.1)
+                if(_rangeMin == value)
                     return;
                 _rangeMin = value;
                 RaisePropertyChanged(nameof(RangeMin));
@@ -77,7 +75,7 @@ namespace DalroNia.ViewModels.Demo
             get => _rangeMax;
             set
             {
-                if(Math.Abs(_rangeMax - value) < 0.1)
+                if(_rangeMax == value)
                     return;
                 _rangeMax = value;
                 RaisePropertyChanged(nameof(RangeMax));

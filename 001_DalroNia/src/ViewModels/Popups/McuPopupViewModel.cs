@@ -110,13 +110,13 @@ namespace DalroNia.ViewModels.Popups
                 case "lbmmscf": UnitsLabel = "lb/MMSCF"; break;
                 case "degf": UnitsLabel = "°F DP"; break;
                 case "degc": UnitsLabel = "°C DP"; break;
-                case "gkg": UnitsLabel = "Lbs/lb"; break;
+                case "gkg": UnitsLabel = "g/kg"; break;
                 case "ppmv": UnitsLabel = "ppm(V)"; break;
-                case "ppbv": UnitsLabel = "ppm(V)"; break;
+                case "ppbv": UnitsLabel = "ppb(V)"; break;
                 case "pa": UnitsLabel = "SVP Pa"; break;
                 case "mgm3": UnitsLabel = "mg/m³"; break;
-                case "grainslb": UnitsLabel = "SVP Pa"; break;
-                case "lbslb": UnitsLabel = "Grains/lb"; break;
+                case "grainslb": UnitsLabel = "Grains/lb"; break;
+                case "lbslb": UnitsLabel = "Lbs/lb"; break;
             }
         }
 

@@ -47,8 +47,8 @@ namespace DalroNia.ViewModels.Popups
             _key = (string)parameters["key"];
             _units = (string)parameters["units"];
 
-            // Null when no gas matches the stored id; accepting in that state reads Id from null.
-            SelectedGas = Gases.FirstOrDefault(g => g.Id == _preferencesService.Gas);
+            // The first gas stands in when no gas matches the stored id, as on the settings page.
+            SelectedGas = Gases.FirstOrDefault(g => g.Id == _preferencesService.Gas) ?? Gases.FirstOrDefault();
         }
 
         /// <summary>
