@@ -62,14 +62,12 @@ namespace Xamarin.Essentials
                 }
             }
 
-            /// <summary>Granted when every permission is granted, Unknown while the user was never asked, else Denied.</summary>
+            /// <summary>Granted when every permission is granted, else Denied (Android answers Denied also before the user was ever asked).</summary>
             public override Task<PermissionStatus> CheckStatusAsync()
             {
                 EnsureDeclared();
                 var granted = RequiredPermissions.All(p => Application.Context.CheckSelfPermission(p.androidPermission) == Permission.Granted);
-                if (granted) return Task.FromResult(PermissionStatus.Granted);
-                var asked = RequiredPermissions.Any(p => Android.Host.RuntimePermissions.WasAsked(p.androidPermission));
-                return Task.FromResult(asked ? PermissionStatus.Denied : PermissionStatus.Unknown);
+                return Task.FromResult(granted ? PermissionStatus.Granted : PermissionStatus.Denied);
             }
 
             /// <summary>Asks the user for the runtime permissions not yet granted; completes once the activity forwards the answer to Platform.OnRequestPermissionsResult.</summary>

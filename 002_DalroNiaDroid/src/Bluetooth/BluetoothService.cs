@@ -557,8 +557,9 @@ namespace DalroNia.Droid.Bluetooth
                 status = await Permission.CheckStatusAsync<BluetoothConnectPermission>();
                 shouldShowRationale = Permission.ShouldShowRationale<BluetoothConnectPermission>();
             
-                // Denied returns at once, without a prompt or a fresh request.
-                if (status == Xamarin.Essentials.PermissionStatus.Denied)
+                // Disabled returns at once, without a prompt or a fresh request. Android reports a
+                // permission never asked for as Denied, so Denied is asked for below.
+                if (status == Xamarin.Essentials.PermissionStatus.Disabled)
                 {
                     return false;
                 }
@@ -567,7 +568,7 @@ namespace DalroNia.Droid.Bluetooth
                 // system request.
                 if (shouldShowRationale ||
                     status == Xamarin.Essentials.PermissionStatus.Unknown ||
-                    status == Xamarin.Essentials.PermissionStatus.Disabled)
+                    status == Xamarin.Essentials.PermissionStatus.Denied)
                 {
                     // prompt the user
                     if (!await PromptUser())
@@ -583,14 +584,14 @@ namespace DalroNia.Droid.Bluetooth
             status = await Permission.CheckStatusAsync<Permission.LocationWhenInUse>();
             shouldShowRationale = Permission.ShouldShowRationale<Permission.LocationWhenInUse>();
             
-            if (status == Xamarin.Essentials.PermissionStatus.Denied)
+            if (status == Xamarin.Essentials.PermissionStatus.Disabled)
             {
                 return false;
             }
             
             if (shouldShowRationale ||
                 status == Xamarin.Essentials.PermissionStatus.Unknown ||
-                status == Xamarin.Essentials.PermissionStatus.Disabled)
+                status == Xamarin.Essentials.PermissionStatus.Denied)
             {
                 // prompt the user
                 if (!await PromptUser())

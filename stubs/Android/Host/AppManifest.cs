@@ -108,12 +108,6 @@ namespace Android.Host
             lock (Gate) return Load().TryGetValue(permission, out var v) && v == "granted" ? Permission.Granted : Permission.Denied;
         }
 
-        /// <summary>True once the user has answered a request for this permission.</summary>
-        public static bool WasAsked(string permission)
-        {
-            lock (Gate) return Load().ContainsKey(permission);
-        }
-
         public static bool ShouldShowRationale(string permission)
         {
             if (!IsRuntime(permission) || Check(permission) == Permission.Granted) return false;
