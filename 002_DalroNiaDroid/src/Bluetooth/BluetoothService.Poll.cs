@@ -53,8 +53,7 @@ namespace DalroNia.Droid.Bluetooth
                     }
                 }
 
-                // Releases StopPolling; null when the loop ended without StopPolling having
-                // created the event.
+                // Releases StopPolling, which creates the event before it ends the loop.
                 _stopPollingResetEvent?.Set();
             });
         }
@@ -65,11 +64,11 @@ namespace DalroNia.Droid.Bluetooth
             // will never set.
             if (!_isPolling) return;
 
+            // Created before the flag is cleared, so the loop that sees the flag and exits finds it
+            // to set; that can take up to one PollTimerPeriod plus a device call.
+            _stopPollingResetEvent = new ManualResetEventSlim(false);
             _isPolling = false;
 
-            // Created after the flag is cleared; the loop sets it once it sees the flag and exits,
-            // which can take up to one PollTimerPeriod plus a device call.
-            _stopPollingResetEvent = new ManualResetEventSlim(false);
             await Task.Run(() => { _stopPollingResetEvent.Wait(); });
         }
 
