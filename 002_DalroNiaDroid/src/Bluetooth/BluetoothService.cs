@@ -611,12 +611,12 @@ namespace DalroNia.Droid.Bluetooth
             var builder = new Android.App.AlertDialog.Builder(_activity);
             builder.SetTitle("Bluetooth Connect");
             builder.SetMessage("We need your permission to connect to your device. Do you want to proceed?");
-            // The dialog needs an answer; if it is dismissed without a button the returned task
-            // never completes.
+            // Dismissing the dialog without pressing a button (back, or a tap outside) cancels it,
+            // which answers No.
             builder.SetPositiveButton("Yes", (s, e) => { completionSource?.SetResult(true); });
             builder.SetNegativeButton("No", (s, e) => { completionSource?.SetResult(false); });
 
-            builder.Show();
+            builder.Show().CancelEvent += (s, e) => { completionSource?.SetResult(false); };
 
             return completionSource.Task;
         }

@@ -79,11 +79,11 @@ namespace DalroNia.Droid.Files
             var builder = new AlertDialog.Builder(_activity);
             builder.SetTitle("File access");
             builder.SetMessage("We need your permission to read and write data to your mobile device. Do you want to proceed?");
-            // The dialog has no cancel handler, so dismissing it without pressing a button leaves
-            // the task unfinished.
+            // Dismissing the dialog without pressing a button (back, or a tap outside) cancels it,
+            // which answers No.
             builder.SetPositiveButton("Yes", (s, e) => completionSource?.SetResult(true));
             builder.SetNegativeButton("No", (s, e) => completionSource?.SetResult(false));
-            builder.Show();
+            builder.Show().CancelEvent += (s, e) => completionSource?.SetResult(false);
 
             return completionSource.Task;
         }

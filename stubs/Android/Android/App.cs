@@ -134,6 +134,9 @@ namespace Android.App
         {
         }
 
+        /// <summary>Raised when the dialog is closed without a button (back).</summary>
+        public event EventHandler CancelEvent;
+
         public class Builder : Java.Lang.Object
         {
             private string _title;
@@ -169,7 +172,7 @@ namespace Android.App
                 return this;
             }
 
-            /// <summary>Shows the dialog on the phone; a button press runs its handler on the main thread.</summary>
+            /// <summary>Shows the dialog on the phone; a button press runs its handler, back raises CancelEvent, on the main thread.</summary>
             public AlertDialog Show()
             {
                 var dialog = new AlertDialog();
@@ -177,8 +180,14 @@ namespace Android.App
                 var positive = _positive;
                 // Android lays the negative button out to the left of the positive one.
                 var buttons = new[] { negative?.text, positive?.text }.Where(b => b != null).ToArray();
-                PhoneSystem.Ask(_title, _message, buttons).ContinueWith(answer =>
+                PhoneSystem.Ask(_title, _message, true, buttons).ContinueWith(answer =>
                 {
+                    if (answer.Result == null)
+                    {
+                        PhoneSystem.Post(() => dialog.CancelEvent?.Invoke(dialog, EventArgs.Empty));
+                        return;
+                    }
+
                     var pressedPositive = positive != null && answer.Result == positive.Value.text;
                     var chosen = pressedPositive ? positive : negative;
                     var which = pressedPositive ? -1 : -2;

@@ -18,16 +18,20 @@ namespace Android.Host
     {
         private readonly TaskCompletionSource<string> _answer = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
 
-        internal Prompt(string title, string message, string[] buttons)
+        internal Prompt(string title, string message, string[] buttons, bool cancelable = false)
         {
             Title = title ?? string.Empty;
             Message = message ?? string.Empty;
             Buttons = buttons;
+            Cancelable = cancelable;
         }
 
         public string Title { get; }
         public string Message { get; }
         public IReadOnlyList<string> Buttons { get; }
+
+        /// <summary>Back closes it without a button (an AlertDialog, cancelable unless its app says otherwise).</summary>
+        public bool Cancelable { get; }
         internal Task<string> Task => _answer.Task;
 
         /// <summary>Presses a button (matched ignoring case); the prompt closes. Throws ArgumentException for a button it does not have.</summary>
@@ -38,6 +42,15 @@ namespace Android.Host
             if (PhoneSystem.RemovePrompt(this))
             {
                 _answer.TrySetResult(chosen);
+            }
+        }
+
+        /// <summary>Closes the prompt without a button; its answer is null.</summary>
+        internal void Cancel()
+        {
+            if (PhoneSystem.RemovePrompt(this))
+            {
+                _answer.TrySetResult(null);
             }
         }
 
@@ -185,10 +198,13 @@ namespace Android.Host
         public static event Action Changed;
 
         /// <summary>Shows a system dialog and completes with the text of the button the user presses.</summary>
-        public static Task<string> Ask(string title, string message, params string[] buttons)
+        public static Task<string> Ask(string title, string message, params string[] buttons) => Ask(title, message, false, buttons);
+
+        /// <summary>Like Ask; a cancelable prompt that back closes completes with null.</summary>
+        internal static Task<string> Ask(string title, string message, bool cancelable, string[] buttons)
         {
             if (buttons == null || buttons.Length == 0) throw new ArgumentException("A prompt needs at least one button", nameof(buttons));
-            var prompt = new Prompt(title, message, buttons.ToArray());
+            var prompt = new Prompt(title, message, buttons.ToArray(), cancelable);
             lock (Gate) PromptList.Add(prompt);
             RaiseChanged();
             return prompt.Task;
@@ -256,8 +272,13 @@ namespace Android.Host
             get { lock (Gate) return Stack.Count == 0 ? null : Stack[Stack.Count - 1]; }
         }
 
-        /// <summary>The hardware back button: the current activity's OnBackPressed, on the main thread.</summary>
-        public static void Back() => Post(() => CurrentActivity?.PerformBackPressed());
+        /// <summary>The hardware back button: closes the newest prompt if it is cancelable, else the current activity's OnBackPressed, on the main thread.</summary>
+        public static void Back()
+        {
+            var prompt = Prompts.LastOrDefault();
+            if (prompt != null && prompt.Cancelable) prompt.Cancel();
+            else Post(() => CurrentActivity?.PerformBackPressed());
+        }
 
         /// <summary>Raised once when the app's process ends (Process.KillProcess or a crash).</summary>
         public static event Action Exited;
