@@ -5,7 +5,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using System.ComponentModel;
 using DalroNia.Controls;
-using System.Net;
+using System;
 
 [assembly: Xamarin.Forms.ExportRenderer(typeof(DalroNia.Controls.LocalWebView), typeof(DalroNia.Droid.Renderers.LocalWebViewRenderer))]
 
@@ -56,9 +56,9 @@ namespace DalroNia.Droid.Renderers
             // Lets the viewer page, itself a file URL, read the PDF through another file URL.
             Control.Settings.AllowUniversalAccessFromFileURLs = true;
             Control.SetBackgroundColor(global::Android.Graphics.Color.Transparent);
-            // The document path is URL-encoded before it is nested as the viewer's file parameter,
-            // so characters such as '&' or spaces in the name do not break the outer query string.
-            Control.LoadUrl($"file:///android_asset/pdfjs-1/web/viewer.html?file={$"file:///android_asset/Content/{WebUtility.UrlEncode(webView.Uri)}"}&zoom=page-width");
+            // The document path is percent-encoded (a space as %20, not '+') before it is nested as the
+            // viewer's file parameter, so characters such as '&' or spaces do not break the query string.
+            Control.LoadUrl($"file:///android_asset/pdfjs-1/web/viewer.html?file={$"file:///android_asset/Content/{Uri.EscapeDataString(webView.Uri)}"}&zoom=page-width");
         }
     }
 }
