@@ -80,8 +80,9 @@ namespace DalroNia.Droid.Bluetooth
 
         public List<Models.Bluetooth.BluetoothDevice> GetPairedDevices()
         {
-            // Only bonded devices whose name starts with "dalronia" (any case) are listed.
-            return _bluetoothAdapter.BondedDevices.Where(d => d.Name.StartsWith("dalronia", StringComparison.CurrentCultureIgnoreCase)).Select(d =>
+            // Only bonded devices whose name starts with "dalronia" (any case) are listed; nameless
+            // devices are skipped.
+            return _bluetoothAdapter.BondedDevices.Where(d => d.Name != null && d.Name.StartsWith("dalronia", StringComparison.CurrentCultureIgnoreCase)).Select(d =>
                 new Models.Bluetooth.BluetoothDevice
                 {
                     Name = d.Name,
@@ -223,6 +224,11 @@ namespace DalroNia.Droid.Bluetooth
                 }
                 catch (Exception e)
                 {
+                    // The socket of a failed attempt is released here; Disconnect closes only an
+                    // open one.
+                    _socket?.Close();
+                    _socket?.Dispose();
+                    _socket = null;
                     OnDeviceStateChange(Models.Bluetooth.DeviceState.Disconnected);
                 }
             }, tokenSource.Token);
@@ -273,9 +279,9 @@ namespace DalroNia.Droid.Bluetooth
             _queuedEvents.Clear();
             await StopPolling();
 
-            // Without a device there is no socket to close; Disconnected is raised anyway so
-            // listeners reach a settled state.
-            if (_device == null)
+            // Without a device or an open socket there is nothing to close and no link-down
+            // broadcast follows; Disconnected is raised anyway so listeners reach a settled state.
+            if (_device == null || _socket?.IsConnected != true)
             {
                 OnDeviceStateChange(Models.Bluetooth.DeviceState.Disconnected);
                 return true;
@@ -415,11 +421,13 @@ namespace DalroNia.Droid.Bluetooth
             {
                 // On a failed step the rest of the same report is removed from the queue, so one
                 // failure ends the report and raises one Failed event.
-                while (_queuedEvents.Any() && _queuedEvents.TryPeek(out var eventData))
+                while (!queueTask.LastMessage && _queuedEvents.Any() && _queuedEvents.TryPeek(out var eventData))
                 {
-                    // Stops at the first step of another report, leaving later requests in place.
+                    // Stops after this report's last step, or at the first step of another report,
+                    // leaving later requests in place.
                     if (eventData.QueueCommand != queueTask.QueueCommand) break;
                     _queuedEvents.TryDequeue(out _);
+                    if (eventData.LastMessage) break;
                 }
 
                 switch (queueTask.QueueCommand)
