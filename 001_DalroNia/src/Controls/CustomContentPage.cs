@@ -32,7 +32,7 @@
 
         public static readonly BindableProperty DeviceBannerCommandProperty = BindableProperty.Create(nameof(DeviceBannerCommand),
             typeof(DelegateCommand),
-            typeof(NumberPad),
+            typeof(CustomContentPage),
             null,
             defaultBindingMode: BindingMode.OneWay);
 

@@ -25,8 +25,8 @@ namespace DalroNia.Converters
         // conversion from target back to value is not supported
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            var refValue = (int)value;
-            var comparer = (int)parameter;
+            var refValue = System.Convert.ToInt32(value);
+            var comparer = int.Parse((string)parameter);
             return false;
         }
     }

@@ -122,7 +122,7 @@ namespace DalroNia.Drawing
             // On landscape canvases the square layout is centred horizontally; for example a width
             // of 1200 and a height of 800 gives an offset of 200 and a grid of about 66.7.
             OffsetX = _info.Width > _info.Height ? (_info.Width - _info.Height) / 2 : 0;
-            _gridSize = canvasSize / 12;
+            _gridSize = canvasSize / 12f;
             _centreY = (_drawingHeight / 2) - _gridSize; // move the centre up by one layout unit to leave space below
             _pipeXRadius = _gridSize / 3f;
             // The pipe is drawn three times taller than it is wide, so its ends read as ellipses.

@@ -130,12 +130,12 @@ namespace DalroNia.Drawing
         {
             var tickStrokeWidth = _gridSize / 10;
 
-            CreateCircle(_centreX, _centreY, 30 * _gridSize, tickStrokeWidth, _altColor);
-            CreateCircle(_centreX, _centreY, 27 * _gridSize, tickStrokeWidth, SKColors.White);
-            CreateCircle(_centreX, _centreY, 24 * _gridSize, tickStrokeWidth, _altColor);
-            CreateCircle(_centreX, _centreY, 21 * _gridSize, tickStrokeWidth, SKColors.White);
-            CreateCircle(_centreX, _centreY, 18 * _gridSize, tickStrokeWidth, _altColor);
-            CreateCircle(_centreX, _centreY, 15 * _gridSize, tickStrokeWidth, SKColors.White);
+            CreateCircle(_centreX, _centreY, 30 * _gridSize, tickStrokeWidth, SKColors.White);
+            CreateCircle(_centreX, _centreY, 27 * _gridSize, tickStrokeWidth, _altColor);
+            CreateCircle(_centreX, _centreY, 24 * _gridSize, tickStrokeWidth, SKColors.White);
+            CreateCircle(_centreX, _centreY, 21 * _gridSize, tickStrokeWidth, _altColor);
+            CreateCircle(_centreX, _centreY, 18 * _gridSize, tickStrokeWidth, SKColors.White);
+            CreateCircle(_centreX, _centreY, 15 * _gridSize, tickStrokeWidth, _altColor);
             CreateCircle(_centreX, _centreY, 12 * _gridSize, tickStrokeWidth, SKColors.White);
         }
 

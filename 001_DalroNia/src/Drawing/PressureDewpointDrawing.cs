@@ -145,7 +145,7 @@ namespace DalroNia.Drawing
             // 420.
             OffsetX = _info.Width > _info.Height ? (_info.Width - _info.Height) / 2 : 0;
 
-            _gridSize = min / 12;
+            _gridSize = min / 12f;
 
             // The centre sits one cell up and left so the instruments above and below the pipe
             // fit.

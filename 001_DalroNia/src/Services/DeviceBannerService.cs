@@ -102,6 +102,8 @@ namespace DalroNia.Services
                     return;
 
                 _units = value;
+                RaisePropertyChanged(nameof(Units));
+                RaisePropertyChanged(nameof(UnitsText));
                 // The formatted text depends on the units, so a change of units refreshes it even
                 // when the value is unchanged.
                 RaisePropertyChanged(nameof(ReadingFormatted));

@@ -94,7 +94,7 @@ namespace DalroNia.ViewModels
                 var start = new DateTime(date.Year, date.Month, date.Day, 8, 30, 0);
                 var end = new DateTime(date.Year, date.Month, date.Day, 17, 30, 0);
 
-                return date >= start && date <= end ? AppResources.OpenMessage : AppResources.CloseLabel;
+                return date >= start && date <= end ? AppResources.OpenMessage : AppResources.ClosedMessage;
             }
         }
 
