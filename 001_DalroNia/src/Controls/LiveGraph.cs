@@ -275,7 +275,7 @@ namespace DalroNia.Controls
             DateTime minXValue = XScaleMin.Value;
             double minYValue = YScaleMin.Value;
 
-            SKPath path = new SKPath();
+            using SKPath path = new SKPath();
             for (int i = 0; i < _currentGraphData.Count; i++)
             {
                 KeyValuePair<DateTime, double> pos = _currentGraphData[i];

@@ -348,7 +348,7 @@ namespace DalroNia.Controls
         {
             // Draw our value indicator and a small arrow on top.
             canvas.DrawLine(new SKPoint(markerX, startY), new SKPoint(markerX, endY), _markerLinePaint);
-            SKPath path = new SKPath();
+            using SKPath path = new SKPath();
             path.MoveTo(new SKPoint(markerX, centreY));
             path.LineTo(new SKPoint(markerX - (width / 2), startY));
             path.LineTo(new SKPoint(markerX + (width / 2), startY));
@@ -367,30 +367,35 @@ namespace DalroNia.Controls
 
         private void CreatePaint()
         {
+            _scalePaint?.Dispose();
             _scalePaint = new SKPaint
             {
                 Style = SKPaintStyle.Stroke,
                 Color = _scaleColor,
                 StrokeWidth = _scaleWidth
             };
+            _majorTickPaint?.Dispose();
             _majorTickPaint = new SKPaint
             {
                 Style = SKPaintStyle.Stroke,
                 Color = _scaleColor,
                 StrokeWidth = _majorTickWidth
             };
+            _minorTickPaint?.Dispose();
             _minorTickPaint = new SKPaint
             {
                 Style = SKPaintStyle.Stroke,
                 Color = _scaleColor,
                 StrokeWidth = _minorTickWidth
             };
+            _rangePaint?.Dispose();
             _rangePaint = new SKPaint
             {
                 Style = SKPaintStyle.Stroke,
                 Color = _rangeColor,
                 StrokeWidth = _rangeWidth
             };
+            _textPaint?.Dispose();
             _textPaint = new SKPaint
             {
                 IsAntialias = true,
@@ -399,12 +404,14 @@ namespace DalroNia.Controls
                 TextSize = _textSize,
                 TextAlign = SKTextAlign.Center
             };
+            _markerLinePaint?.Dispose();
             _markerLinePaint = new SKPaint
             {
                 Style = SKPaintStyle.Stroke,
                 Color = _markerColor,
                 StrokeWidth = _markerWidth
             };
+            _markerPaint?.Dispose();
             _markerPaint = new SKPaint
             {
                 Style = SKPaintStyle.Fill,

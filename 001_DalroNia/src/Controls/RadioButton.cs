@@ -106,6 +106,7 @@ namespace DalroNia.Controls
         private void CreateBorderPaint()
         {
             // Selection wins over the enabled state for the ring colour, but the fill needs both.
+            _borderPaint?.Dispose();
             _borderPaint = new SKPaint
             {
                 Style = SKPaintStyle.Stroke,

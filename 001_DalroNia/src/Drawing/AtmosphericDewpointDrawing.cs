@@ -174,15 +174,15 @@ namespace DalroNia.Drawing
             {
                 // Drawn at ZIndex 1 so the text sits above the pipe shapes; its x of 5.5 grid
                 // units is the centre of the pipe.
-                canvas.DrawText("PROCESS LINE", new SKPoint(_gridSize * 5.5f, _centreY + _gridSize / 4),
-                    new SKPaint()
-                    {
-                        IsAntialias = true,
-                        Style = SKPaintStyle.Fill,
-                        Color = SKColors.White,
-                        TextSize = _gridSize / 2,
-                        TextAlign = SKTextAlign.Center
-                    });
+                using var paint = new SKPaint()
+                {
+                    IsAntialias = true,
+                    Style = SKPaintStyle.Fill,
+                    Color = SKColors.White,
+                    TextSize = _gridSize / 2,
+                    TextAlign = SKTextAlign.Center
+                };
+                canvas.DrawText("PROCESS LINE", new SKPoint(_gridSize * 5.5f, _centreY + _gridSize / 4), paint);
             }, 1);
 
             // right end

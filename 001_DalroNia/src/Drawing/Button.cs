@@ -179,6 +179,7 @@ namespace DalroNia.Drawing
 
         private void CreateDefaultPaint()
         {
+            _defaultPaint?.Dispose();
             _defaultPaint = new SKPaint()
             {
                 Style = SKPaintStyle.Fill,
@@ -188,6 +189,7 @@ namespace DalroNia.Drawing
 
         private void CreateActivePaint()
         {
+            _activePaint?.Dispose();
             _activePaint = new SKPaint()
             {
                 Style = SKPaintStyle.Fill,
@@ -197,6 +199,7 @@ namespace DalroNia.Drawing
 
         private void CreateDisabledPaint()
         {
+            _disabledPaint?.Dispose();
             _disabledPaint = new SKPaint()
             {
                 Style = SKPaintStyle.Fill,
@@ -206,6 +209,7 @@ namespace DalroNia.Drawing
 
         private void CreateBorderPaint()
         {
+            _borderPaint?.Dispose();
             _borderPaint = new SKPaint()
             {
                 Style = SKPaintStyle.Stroke,
@@ -216,6 +220,7 @@ namespace DalroNia.Drawing
 
         private void CreateLightPaint()
         {
+            _lightPaint?.Dispose();
             _lightPaint = new SKPaint()
             {
                 Style = SKPaintStyle.Stroke,
@@ -225,6 +230,7 @@ namespace DalroNia.Drawing
         }
         private void CreateTextPaint()
         {
+            _textPaint?.Dispose();
             _textPaint = new SKPaint()
             {
                 IsAntialias = true,

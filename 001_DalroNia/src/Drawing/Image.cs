@@ -36,6 +36,7 @@ namespace DalroNia.Drawing
 
             using (Stream stream = GetType().GetTypeInfo().Assembly.GetManifestResourceStream(name))
             {
+                _bitmap?.Dispose();
                 _bitmap = SKBitmap.Decode(stream);
             }
         }

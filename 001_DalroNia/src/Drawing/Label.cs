@@ -102,6 +102,7 @@ namespace DalroNia.Drawing
 
         private void CreateBorderPaint()
         {
+            _borderPaint?.Dispose();
             _borderPaint = new SKPaint
             {
                 Style = SKPaintStyle.Stroke,
@@ -112,6 +113,7 @@ namespace DalroNia.Drawing
 
         private void CreateBackgroundPaint()
         {
+            _backgroundPaint?.Dispose();
             _backgroundPaint = new SKPaint
             {
                 Style = SKPaintStyle.Fill,
@@ -121,6 +123,7 @@ namespace DalroNia.Drawing
 
         private void CreateTextPaint()
         {
+            _textPaint?.Dispose();
             _textPaint = new SKPaint
             {
                 IsAntialias = true,

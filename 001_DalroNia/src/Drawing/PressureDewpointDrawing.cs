@@ -198,15 +198,17 @@ namespace DalroNia.Drawing
             // The text sits at 5.5 cells, over the long 6-cell run, and is nudged down a quarter
             // cell to centre on the pipe.
             AddDrawable((canvas) =>
-                canvas.DrawText("PROCESS LINE", new SKPoint(_gridSize * 5.5f, _centreY + _gridSize / 4f),
-                    new SKPaint
-                    {
-                        IsAntialias = true,
-                        Style = SKPaintStyle.Fill,
-                        Color = SKColors.White,
-                        TextSize = _gridSize / 2,
-                        TextAlign = SKTextAlign.Center
-                    }), 1);
+            {
+                using var paint = new SKPaint
+                {
+                    IsAntialias = true,
+                    Style = SKPaintStyle.Fill,
+                    Color = SKColors.White,
+                    TextSize = _gridSize / 2,
+                    TextAlign = SKTextAlign.Center
+                };
+                canvas.DrawText("PROCESS LINE", new SKPoint(_gridSize * 5.5f, _centreY + _gridSize / 4f), paint);
+            }, 1);
             CreateSolidOval(pipeColor, x, _centreY, tempCenterRadius, tempPipeMiddle);
             CreateSolidRectangle(pipeColor, new SKRect(x, _centreY - tempPipeMiddle, x += _gridSize, _centreY + tempPipeMiddle));
             CreateSolidOval(pipeColor, x, _centreY, tempCenterRadius, tempPipeMiddle);

@@ -214,6 +214,7 @@ namespace DalroNia.Drawing
 
         private void CreateDefaultPaint()
         {
+            _defaultPaint?.Dispose();
             _defaultPaint = new SKPaint()
             {
                 Style = SKPaintStyle.Fill,
@@ -223,6 +224,7 @@ namespace DalroNia.Drawing
 
         private void CreateActivePaint()
         {
+            _activePaint?.Dispose();
             _activePaint = new SKPaint()
             {
                 Style = SKPaintStyle.Fill,
@@ -232,6 +234,7 @@ namespace DalroNia.Drawing
 
         private void CreateDisabledPaint()
         {
+            _disabledPaint?.Dispose();
             _disabledPaint = new SKPaint()
             {
                 Style = SKPaintStyle.Fill,
@@ -241,6 +244,7 @@ namespace DalroNia.Drawing
 
         private void CreateBorderPaint()
         {
+            _borderPaint?.Dispose();
             _borderPaint = new SKPaint()
             {
                 Style = SKPaintStyle.StrokeAndFill,
@@ -251,6 +255,7 @@ namespace DalroNia.Drawing
         
         private void CreateShadowPaint()
         {
+            _lightPaint?.Dispose();
             _lightPaint = new SKPaint()
             {
                 Style = SKPaintStyle.StrokeAndFill,
@@ -261,6 +266,8 @@ namespace DalroNia.Drawing
 
         private void CreateTextPaint()
         {
+            _textPaint?.Typeface?.Dispose();
+            _textPaint?.Dispose();
             _textPaint = new SKPaint()
             {
                 IsAntialias = true,
@@ -280,11 +287,11 @@ namespace DalroNia.Drawing
 
             // The fill is lifted two border widths from the bottom so the shadow shows as a bottom
             // edge.
-            var inner = new SKRoundRect(new SKRect(bounds.Left + BorderWidth, bounds.Top + BorderWidth,
+            using var inner = new SKRoundRect(new SKRect(bounds.Left + BorderWidth, bounds.Top + BorderWidth,
                 bounds.Right - BorderWidth,
                 bounds.Bottom - 2 * BorderWidth), radius, radius);
 
-            var outer = new SKRoundRect(new SKRect(bounds.Left, bounds.Top,
+            using var outer = new SKRoundRect(new SKRect(bounds.Left, bounds.Top,
                 bounds.Right,
                 bounds.Bottom), radius, radius);
 
@@ -292,7 +299,7 @@ namespace DalroNia.Drawing
             // before.
             canvas.DrawRoundRect(outer, _borderPaint);
 
-            var light = new SKRoundRect(new SKRect(bounds.Left + BorderWidth, bounds.Top + (2 * BorderWidth),
+            using var light = new SKRoundRect(new SKRect(bounds.Left + BorderWidth, bounds.Top + (2 * BorderWidth),
                 bounds.Right - BorderWidth,
                 bounds.Bottom - BorderWidth), radius, radius);
 

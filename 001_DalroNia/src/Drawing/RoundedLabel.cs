@@ -104,11 +104,14 @@ namespace DalroNia.Drawing
 
         private void CreateBackgroundPaint()
         {
+            _backgroundPaint?.Dispose();
             _backgroundPaint = new SKPaint() {Style = SKPaintStyle.Fill, Color = BackroundColor};
         }
 
         private void CreateTextPaint()
         {
+            _textPaint?.Typeface?.Dispose();
+            _textPaint?.Dispose();
             _textPaint = new SKPaint
             {
                 IsAntialias = true,
@@ -126,7 +129,7 @@ namespace DalroNia.Drawing
             // Half the height as radius makes fully rounded ends.
             var radius = bounds.Height / 2;
 
-            var background = new SKRoundRect(bounds, radius, radius);
+            using var background = new SKRoundRect(bounds, radius, radius);
             canvas.DrawRoundRect(background, _backgroundPaint);
 
             // Empty or whitespace text draws only the background.

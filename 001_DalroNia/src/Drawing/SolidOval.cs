@@ -34,6 +34,7 @@ namespace DalroNia.Drawing
 
         private void CreateBackgroundPaint()
         {
+            _backgroundPaint?.Dispose();
             _backgroundPaint = new SKPaint() { Style = SKPaintStyle.Fill, Color = BackroundColor };
         }
 
