@@ -205,13 +205,13 @@ namespace DalroNia.Models.Bluetooth
         public enum DEVICE_STATUS_2 : ushort
         {
             /// <summary>
-            /// UNITS_MAIN and UNITS_SEC are 3-bit fields; ATMOS_SEC (0x100) sits below ATMOS_MAIN
-            /// (0x800).
+            /// UNITS_MAIN and UNITS_SEC are 3-bit fields; ATMOS_MAIN (0x80) sits below ATMOS_SEC
+            /// (0x100).
             /// </summary>
             UNITS_MAIN = 0x07,
             GAS_TYPE = 0x08,
             UNITS_SEC = 0x70,
-            ATMOS_MAIN = 0x800,
+            ATMOS_MAIN = 0x80,
             ATMOS_SEC = 0x100,
             SENSOR_TYPE = 0xE00,
             DATE_SET = 0x1000,

@@ -83,9 +83,9 @@ namespace DalroNia.Models.Bluetooth.Utils
                     ptr = Marshal.AllocHGlobal(objSize);
                     if (ptr != IntPtr.Zero)
                     {
-                        // Passing true releases whatever the freshly allocated block holds before
-                        // writing into it.
-                        Marshal.StructureToPtr(str, ptr, true);
+                        // The freshly allocated block holds nothing to release, so nothing is
+                        // freed before writing into it.
+                        Marshal.StructureToPtr(str, ptr, false);
                         Marshal.Copy(ptr, bytes, 0, objSize);
                     }
                     else
