@@ -1,5 +1,13 @@
+using System;
+using System.IO;
 using System.Text;
+using System.Threading.Tasks;
+using DalroNia.Droid.Bluetooth;
+using DalroNia.Models.Bluetooth;
 using DalroNia.Models.Bluetooth.Utils;
+using DalroNia.Services;
+using Prism.Events;
+using SADPmini;
 using Xunit;
 
 namespace DalroNia.Tests
@@ -13,6 +21,24 @@ namespace DalroNia.Tests
             var data = Encoding.ASCII.GetBytes("123456789");
 
             Assert.Equal(0x31C3, Checksum.CalcChecksum(ref data, 0, 9));
+        }
+
+        // A meter that sends nothing back: the read gives up after its second instead of waiting for ever.
+        [Fact]
+        public void AReadThatGetsNoReplyTimesOut()
+        {
+            var comms = Connect(Meter.Load(Path.Combine(AppContext.BaseDirectory, "meter-ppmv.json"))).DeviceComms;
+
+            var read = Task.Run(() => comms.ReadReportFromDevice(new byte[65]));
+
+            Assert.True(read.Wait(5000), "the read is still waiting");
+            Assert.Equal(Enums.COMMS_STATUS.TIMEOUT, read.Result);
+        }
+
+        private static SADPminiDevice Connect(Meter meter)
+        {
+            var link = meter.Connect();
+            return new SADPminiDevice(new DiagnosticsService(new EventAggregator()), new SocketStreams { mmInStream = link, mmOutStream = link });
         }
     }
 }

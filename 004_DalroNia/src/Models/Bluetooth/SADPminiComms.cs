@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Threading.Tasks;
 using DalroNia.Common.Models.Bluetooth;
 using DalroNia.Models.Bluetooth.Utils;
@@ -20,6 +21,9 @@ namespace DalroNia.Models.Bluetooth
 
         private  ISocketStreams _streams;
 
+        private Stream _readStream;
+        private Task<int> _pendingRead;
+        private readonly byte[] _readByte = new byte[1];
 
         public SADPminiComms(IDiagnosticsService diagnosticsService, ISocketStreams service)
         {
@@ -86,6 +90,7 @@ namespace DalroNia.Models.Bluetooth
                 // collects 64 data bytes plus 2 checksum bytes.
                 int state = (int)Enums.BTH_RX_STATE.IDLE;           // wait for STX
                 DateTime now = DateTime.Now;
+                Task timeout = Task.Delay(TimeSpan.FromSeconds(1));
 
                 // Index 0 holds the length, 1..64 the data and 65..66 the received checksum,
                 // mirroring the transmit frame without STX and ETL.
@@ -102,7 +107,7 @@ namespace DalroNia.Models.Bluetooth
                         switch ((Enums.BTH_RX_STATE)state)
                         {
                             case Enums.BTH_RX_STATE.IDLE:
-                                if (_streams.mmInStream.ReadByte() == (int)SPECIAL_CHARACTERS.STX)
+                                if (await ReadByteAsync(timeout) == (int)SPECIAL_CHARACTERS.STX)
                                 {
                                     state = (int)Enums.BTH_RX_STATE.GOT_STX;
                                 }
@@ -111,7 +116,7 @@ namespace DalroNia.Models.Bluetooth
                                 // Any byte other than the length marker drops back to hunting for
                                 // STX.
                                 state = (int)Enums.BTH_RX_STATE.IDLE;
-                                if (_streams.mmInStream.ReadByte() == (int)SPECIAL_CHARACTERS.LEN_64)
+                                if (await ReadByteAsync(timeout) == (int)SPECIAL_CHARACTERS.LEN_64)
                                 {
                                     state = (int)Enums.BTH_RX_STATE.RX;
                                     rxBuffer[0] = 64;
@@ -125,7 +130,7 @@ namespace DalroNia.Models.Bluetooth
                                 if (idx > 66)
                                 {
                                     state = (int)Enums.BTH_RX_STATE.IDLE;
-                                    if (_streams.mmInStream.ReadByte() == (int)SPECIAL_CHARACTERS.ETL)
+                                    if (await ReadByteAsync(timeout) == (int)SPECIAL_CHARACTERS.ETL)
                                     {
                                         ushort chk16 = Checksum.CalcChecksum(ref rxBuffer, 0, 65);
                                         if (((byte)(chk16 & 0xff) == rxBuffer[65]) && ((byte)(chk16 >> 8) == rxBuffer[66]))
@@ -138,9 +143,9 @@ namespace DalroNia.Models.Bluetooth
                                 }
                                 else
                                 {
-                                    // ReadByte returns -1 at end of stream, which the cast stores
-                                    // as 0xFF.
-                                    rxBuffer[idx++] = (byte)(_streams.mmInStream.ReadByte());
+                                    // ReadByteAsync returns -1 at end of stream or time out, which
+                                    // the cast stores as 0xFF.
+                                    rxBuffer[idx++] = (byte)(await ReadByteAsync(timeout));
                                 }
                                 break;
                         }
@@ -159,5 +164,24 @@ namespace DalroNia.Models.Bluetooth
             return Enums.COMMS_STATUS.FAILED;
         }
 
+        /// <summary>
+        /// Returns the next byte, or -1 at end of stream or once timeout has completed. A read still
+        /// pending then is kept for the next call on the same stream, so its byte is not lost.
+        /// </summary>
+        private async Task<int> ReadByteAsync(Task timeout)
+        {
+            if (_pendingRead == null || _readStream != _streams.mmInStream)
+            {
+                _readStream = _streams.mmInStream;
+                _pendingRead = _readStream.ReadAsync(_readByte, 0, 1);
+            }
+            if (await Task.WhenAny(_pendingRead, timeout) != _pendingRead)
+            {
+                return -1;
+            }
+            Task<int> read = _pendingRead;
+            _pendingRead = null;
+            return await read == 1 ? _readByte[0] : -1;
+        }
     }
 }
