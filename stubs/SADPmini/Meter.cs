@@ -1,5 +1,6 @@
 // Stand-in for the SADPmini dewpoint meter: the meter's state (loaded from JSON) and its answers to each command.
 using System;
+using System.Buffers.Binary;
 using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
@@ -15,6 +16,7 @@ namespace SADPmini
         // Commands the app sends (payload byte 0).
         public const byte CMD_QUERY = 1;
         public const byte CMD_READ_SETTINGS = 2;
+        public const byte CMD_SAVE_SETTINGS = 3;
         public const byte CMD_READ_AUTOCAL = 4;
         public const byte CMD_POLL_READ = 5;
         public const byte CMD_READ_CAL_CERT = 12;
@@ -180,6 +182,9 @@ namespace SADPmini
                 {
                     case CMD_QUERY: return QueryReply();
                     case CMD_READ_SETTINGS: return SettingsReply();
+                    case CMD_SAVE_SETTINGS:
+                        SaveSettings(request);
+                        return new PayloadWriter(command).Bytes; // status reply, LastError 0
                     case CMD_READ_AUTOCAL: return AutoCalReply();
                     case CMD_POLL_READ:
                         {
@@ -247,6 +252,28 @@ namespace SADPmini
                 .F32(52, SpcRequiredDewpoint)
                 .U8(56, SpcEnabled ? 1 : 0)
                 .Bytes;
+        }
+
+        /// <summary>Keeps the settings the app writes, laid out as <see cref="SettingsReply"/> sends them.</summary>
+        private void SaveSettings(byte[] p)
+        {
+            Units = p[1];
+            Atmospheric = p[2] != 0;
+            PressureUnit = BinaryPrimitives.ReadUInt16LittleEndian(p.AsSpan(3));
+            Pressure = BinaryPrimitives.ReadSingleLittleEndian(p.AsSpan(5 + 4 * PressureUnit));
+            SubUnits = p[21];
+            SubAtmospheric = p[22] != 0;
+            SubPressureUnit = BinaryPrimitives.ReadUInt16LittleEndian(p.AsSpan(23));
+            SubPressure = BinaryPrimitives.ReadSingleLittleEndian(p.AsSpan(25 + 4 * SubPressureUnit.Value));
+            GasWeight = BinaryPrimitives.ReadUInt16LittleEndian(p.AsSpan(41));
+            GasType = p[43];
+            GasMolWeightType = p[44];
+            NumberDelimiter = ((char)p[45]).ToString();
+            Language = p[46];
+            DateFormat = p[47];
+            SpcMeasuredDewpoint = BinaryPrimitives.ReadSingleLittleEndian(p.AsSpan(48));
+            SpcRequiredDewpoint = BinaryPrimitives.ReadSingleLittleEndian(p.AsSpan(52));
+            SpcEnabled = p[56] != 0;
         }
 
         // bar per one of each unit: barg, psig, kPa, kg/cm²

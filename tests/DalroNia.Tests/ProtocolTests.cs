@@ -23,6 +23,18 @@ namespace DalroNia.Tests
             Assert.Equal(0x31C3, Checksum.CalcChecksum(ref data, 0, 9));
         }
 
+        [Fact]
+        public void WriteSettingsSendsTheSettingsHeldWithTheChangedGasWeight()
+        {
+            var meter = Meter.Load(Path.Combine(AppContext.BaseDirectory, "meter-ppmv.json"));
+            var device = Connect(meter);
+            Assert.Equal(Enums.COMMS_STATUS.COMMS_SUCCESS, device.ReadSettings().Result);
+            device.ConfigSettings.GasWeight = 44.01m;
+
+            Assert.Equal(Enums.COMMS_STATUS.COMMS_SUCCESS, device.WriteSettings().Result);
+            Assert.Equal((2, false, 7.0, 4401), (meter.Units, meter.Atmospheric, meter.Pressure, meter.GasWeight));
+        }
+
         // A meter that sends nothing back: the read gives up after its second instead of waiting for ever.
         [Fact]
         public void AReadThatGetsNoReplyTimesOut()

@@ -242,6 +242,11 @@ namespace DalroNia.Models.Bluetooth
             return BitConverter.ToSingle(BitConverter.GetBytes(input), 0);
         }
 
+        private static uint FloatToUint(float input)
+        {
+            return BitConverter.ToUInt32(BitConverter.GetBytes(input), 0);
+        }
+
         /// <summary>
         /// Command 3 writes settings; the device answers with a status report instead of echoing
         /// the settings.
@@ -256,6 +261,31 @@ namespace DalroNia.Models.Bluetooth
             Array.Clear(_outputBuffer, 1, 64);
             Structs.stSettings Settings = new Structs.stSettings();
             Settings.Command = 3;
+
+            // The held settings are written back in the layout ReadSettings reads them from.
+            Settings.Units = (byte)ConfigSettings.Units1;
+            Settings.SetAtmosPressure = (byte)ConfigSettings.SetAtmosPressure1;
+            Settings.SetPressureUnits = (UInt16)ConfigSettings.SetPressureUnits1;
+            Settings.Pressure_BARG = FloatToUint(ConfigSettings.Pressure_BARG1);
+            Settings.Pressure_PSIG = FloatToUint(ConfigSettings.Pressure_PSIG1);
+            Settings.Pressure_KPA = FloatToUint(ConfigSettings.Pressure_KPA1);
+            Settings.Pressure_KGCM2 = FloatToUint(ConfigSettings.Pressure_KGCM2_1);
+            Settings.SubUnits = (byte)ConfigSettings.Units2;
+            Settings.SubSetAtmosPressure = (byte)ConfigSettings.SetAtmosPressure2;
+            Settings.SubSetPressureUnits = (UInt16)ConfigSettings.SetPressureUnits2;
+            Settings.SubPressure_BARG = FloatToUint(ConfigSettings.Pressure_BARG2);
+            Settings.SubPressure_PSIG = FloatToUint(ConfigSettings.Pressure_PSIG2);
+            Settings.SubPressure_KPA = FloatToUint(ConfigSettings.Pressure_KPA2);
+            Settings.SubPressure_KGCM2 = FloatToUint(ConfigSettings.Pressure_KGCM2_2);
+            Settings.GasWeight = Convert.ToUInt16(ConfigSettings.GasWeight * 100);
+            Settings.GasType = (byte)ConfigSettings.GasType;
+            Settings.GasMolWeightType = (byte)ConfigSettings.GasMolWeightType;
+            Settings.NumberDelimiter = Convert.ToByte(ConfigSettings.NumberDelimiter[0]);
+            Settings.Language = (byte)ConfigSettings.Language;
+            Settings.DateFormat = (byte)ConfigSettings.DateFormat;
+            Settings.SPCMeasuredDP = FloatToUint(ConfigSettings.SPCMeasuredDPC);
+            Settings.SPCRequiredDP = FloatToUint(ConfigSettings.SPCRequiredDPC);
+            Settings.SPCEnabled = (byte)ConfigSettings.SPCEnabled;
 
             // The output buffer is replaced by the serialized settings struct, so byte 0 and the
             // length of the report come from that struct's layout rather than from the buffer
