@@ -16,12 +16,17 @@ namespace DalroNia.Tests
         {
             var data = PhoneScript.NewDataDir();
             var gauge = Path.Combine(data, "gauge.png");
+            var bare = Path.Combine(data, "bare.json");
+            File.WriteAllText(bare, File.ReadAllText(Meter("meter-ppmv.json")).Replace("DalroNia-0117", "DalroNia").Replace("44:66", "44:77"));
             var output = PhoneScript.Run(data,
                 ToTheMeter.Replace("0117", "0042") + $"wait 12\npng {gauge}\ntap Menu\ntap Settings\ntap device_toolbar_icon.png\ntap °C\nwait 2.5\ntap Disconnect\nwait 3",
-                "--meter", Meter("meter-dewpoint.json"), "--meter", Meter("meter-ppmv.json"));
+                "--meter", Meter("meter-dewpoint.json"), "--meter", Meter("meter-ppmv.json"), "--meter", bare);
 
+            var listed = PhoneScript.After(output, "wait 2\n");
+            Assert.Contains("[Item] Unknown device name |", listed);
+            Assert.Contains("[Item] -0042 |", listed);
             var reading = PhoneScript.After(output, "wait 12\n");
-            Assert.Contains("[Page] 0042", reading);
+            Assert.Contains("[Page] -0042", reading);
             Assert.Matches(@"\[Label\] -4\d\.\d\n  \[Label\] °C\n  \[Label\] at ambient pressure\n  \[Label\] \d+\.\d\d ppm\(V\)", reading);
             Assert.Contains("SADPminiDevice::ReadCalibrationCert() : Got 3rd Packet / SADPminiDevice::PollingRead() #1", reading);
             using (var bitmap = SKBitmap.Decode(gauge))
@@ -29,7 +34,7 @@ namespace DalroNia.Tests
                 Assert.Contains(SKColors.Red, bitmap.Pixels);
             }
             Assert.Contains("[Label] Battery (86%)", PhoneScript.After(output, "tap device_toolbar_icon.png"));
-            Assert.Contains("[Page] 0042", PhoneScript.After(output, "wait 2.5"));
+            Assert.Contains("[Page] -0042", PhoneScript.After(output, "wait 2.5"));
             var disconnected = PhoneScript.After(output, "wait 3");
             Assert.Contains("[Button] Connect", disconnected);
             Assert.DoesNotContain("[Button] Disconnect", disconnected);

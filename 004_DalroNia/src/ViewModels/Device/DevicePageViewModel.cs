@@ -833,9 +833,9 @@ namespace DalroNia.ViewModels.Device
                 {
                     Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
                     {
-                        // A "dalronia" prefix of 9 characters is removed in any case. For
-                        // example, "DalroNia-0042" becomes "-0042".
-                        Title = serialNumber.StartsWith("dalronia", StringComparison.CurrentCultureIgnoreCase) ? serialNumber.Substring(9) : serialNumber;
+                        // The 8-letter "dalronia" prefix is removed in any case. For example,
+                        // "DalroNia-0042" becomes "-0042".
+                        Title = serialNumber.StartsWith("dalronia", StringComparison.CurrentCultureIgnoreCase) ? serialNumber.Substring(8) : serialNumber;
                     });
                 }
 

@@ -27,7 +27,7 @@ namespace DalroNia.ViewModels.Device
                 // "DalroNia-0042" becomes "-0042".
                 if (value.StartsWith("dalronia", StringComparison.InvariantCultureIgnoreCase))
                 {
-                    _name = value[9..];
+                    _name = value[8..];
                     return;
                 }
 
