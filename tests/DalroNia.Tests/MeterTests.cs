@@ -12,14 +12,14 @@ namespace DalroNia.Tests
         private static string Meter(string name) => Path.Combine(AppContext.BaseDirectory, name);
 
         [Fact]
-        public void PairingAndConnectingShowsLiveReadingsGaugeAndDiagnosticsTheBannerLeadsBackAndDisconnectLeavesConnect()
+        public void PairingConnectsThePairedMeterThoughAnotherIsPickedMeanwhileShowsLiveReadingsGaugeAndDiagnosticsTheBannerLeadsBackAndDisconnectLeavesConnect()
         {
             var data = PhoneScript.NewDataDir();
             var gauge = Path.Combine(data, "gauge.png");
             var bare = Path.Combine(data, "bare.json");
             File.WriteAllText(bare, File.ReadAllText(Meter("meter-ppmv.json")).Replace("DalroNia-0117", "DalroNia").Replace("44:66", "44:77"));
             var output = PhoneScript.Run(data,
-                ToTheMeter.Replace("0117", "0042") + $"wait 12\npng {gauge}\ntap Menu\ntap Settings\ntap device_toolbar_icon.png\ntap °C\nwait 2.5\ntap Disconnect\nwait 3",
+                ToTheMeter.Replace("0117", "0042") + $"tap 0117\nwait 12\npng {gauge}\ntap Menu\ntap Settings\ntap device_toolbar_icon.png\ntap °C\nwait 2.5\ntap Disconnect\nwait 3",
                 "--meter", Meter("meter-dewpoint.json"), "--meter", Meter("meter-ppmv.json"), "--meter", bare);
 
             var listed = PhoneScript.After(output, "wait 2\n");

@@ -313,8 +313,8 @@ namespace DalroNia.ViewModels.Device
 						}
 						IsPairing = false;
 					});
-					// Connects using the address of the currently selected device.
-					await _bluetoothService.Connect(_selectedDevice.Address);
+					// Connects using the address of the device that was paired.
+					await _bluetoothService.Connect(address);
 				});
 			}
 		}
