@@ -249,7 +249,7 @@ namespace DalroNia.ViewModels.Device
 		private void StopDiscovery(object state)
 		{
 			// -1, -1 pauses the timer so it can be restarted later without making a new one.
-			_discoveryTimer.Change(-1, -1);
+			_discoveryTimer?.Change(-1, -1);
 			_bluetoothService.StopDiscovery();
 			Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
 			{
