@@ -41,6 +41,23 @@ namespace DalroNia.Tests
         }
 
         [Fact]
+        public void TheGraphOfAMeterInMilligramsPerCubicMetreDrawsItsReadings()
+        {
+            var data = PhoneScript.NewDataDir();
+            var meter = Path.Combine(data, "mgm3.json");
+            var graph = Path.Combine(data, "graph.png");
+            File.WriteAllText(meter, File.ReadAllText(Meter("meter-ppmv.json")).Replace("\"units\": 2", "\"units\": 4"));
+
+            var output = PhoneScript.Run(data, ToTheMeter + $"wait 4\ntap Graph display\nwait 5\npng {graph}", "--meter", meter);
+
+            Assert.Contains("[Label] mg/m³", PhoneScript.After(output, "wait 4"));
+            using (var bitmap = SKBitmap.Decode(graph))
+            {
+                Assert.Contains(SKColors.Red, bitmap.Pixels);
+            }
+        }
+
+        [Fact]
         public void AMeterThatStopsAnsweringLeavesTheAppRunningAndOffersConnect()
         {
             var data = PhoneScript.NewDataDir();

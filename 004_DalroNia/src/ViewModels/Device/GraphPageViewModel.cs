@@ -129,8 +129,8 @@ namespace DalroNia.ViewModels.Device
         private void ProcessConcentration(PollData data)
         {
             // The unit's enum name, lowercased, is the unit key the calculation expects, e.g. PPMV
-            // becomes "ppmv".
-            var calcUnit = _settings.Units1.ToString().ToLower();
+            // becomes "ppmv"; GM3 is the "mgm3" key, as on the device page.
+            var calcUnit = _settings.Units1 == Enums.UNIT_TYPE.GM3 ? "mgm3" : _settings.Units1.ToString().ToLower();
             // Atmospheric pressure is fixed at 101325 Pa and the third value at 21, regardless of
             // device settings.
             var calculations = Calculations.GetConcentrationCalculations(data.SensorMain, _preferencesService.NaturalGas, calcUnit, Convert.ToDouble(_settings.GasWeight), 101325d, 21d);
@@ -149,7 +149,7 @@ namespace DalroNia.ViewModels.Device
                     concValue = calculations.PpmWeight;
                     break;
                 case "mgm3":
-                    concValue = calculations.VapourPressure;
+                    concValue = calculations.AbsHumidity;
                     break;
                 case "lbmmscf":
                     concValue = calculations.LbsPerMmscf;
