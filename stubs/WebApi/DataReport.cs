@@ -97,7 +97,7 @@ namespace WebApi
             return stream.ToArray();
         }
 
-        /// <summary>The app writes values with its current culture: "-45.200", or "-45,200" with a decimal comma.</summary>
+        /// <summary>Values such as "-45.200"; reports written with a decimal comma ("-45,200") are read too.</summary>
         private static bool TryValue(string text, out double value)
         {
             text = text.Trim();

@@ -1,8 +1,14 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Text.RegularExpressions;
 using ClosedXML.Excel;
+using DalroNia.Common.Reports;
+using DalroNia.Models.Bluetooth;
+using DalroNia.Reports;
 using Xunit;
 
 namespace DalroNia.Tests
@@ -73,6 +79,26 @@ namespace DalroNia.Tests
             Assert.Contains("<td>Instrument Number</td><td>IN10117</td>", document);
 
             Assert.Contains("(prompt) : Unfortunately the device details could not be uploaded. [OK]", PhoneScript.After(stopped, "wait 3"));
+        }
+
+        // A phone set to a language with a decimal comma still writes points into the report's XML.
+        [Fact]
+        public void DataReportValuesHaveADecimalPointWhateverTheLanguage()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                using var stream = new MemoryStream();
+                DeviceDataReport.WriteDeviceDataAsync(stream, new DeviceDataReportData { DeviceInfo = new DeviceInfo(), AutoCal = new AutoCal(), CalCert = new CalCert(),
+                    Settings = new Settings(), Data = new List<double> { 101.8 }, ReportStartTime = DateTime.UtcNow }).Wait();
+
+                Assert.Contains("<Value>101.800</Value>", Encoding.UTF8.GetString(stream.ToArray()));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         private static string Downloads(string data) =>

@@ -24,8 +24,8 @@ namespace DalroNia.Reports
                 var dataElement = new XElement("LogData");
 
                 // Rounds each value to 3 decimals, away from zero, e.g. 1.2345 becomes "1.235".
-                // ToString uses the current culture, so the decimal separator may vary.
-                dataElement.Add(new XElement("Value", System.Math.Round(value, 3, System.MidpointRounding.AwayFromZero).ToString("0.000")));
+                // ToString uses the invariant culture, so the decimal separator is always a point.
+                dataElement.Add(new XElement("Value", System.Math.Round(value, 3, System.MidpointRounding.AwayFromZero).ToString("0.000", System.Globalization.CultureInfo.InvariantCulture)));
                 logDataElement.Add(dataElement);
             }
 
