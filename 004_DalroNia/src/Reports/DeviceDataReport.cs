@@ -14,8 +14,8 @@ namespace DalroNia.Reports
         /// </summary>
         public static async Task WriteDeviceDataAsync(Stream stream, DeviceDataReportData data)
         {
-            // Both the xsd and xsi prefixes are bound to the same namespace URI as written here.
             var xsd = (XNamespace)"http://www.w3.org/2001/XMLSchema";
+            var xsi = (XNamespace)"http://www.w3.org/2001/XMLSchema-instance";
 
             var logDataElement = new XElement("Data");
 
@@ -32,7 +32,7 @@ namespace DalroNia.Reports
             var xDoc = new XDocument(
                     new XElement("Log",
                         new XAttribute(XNamespace.Xmlns + "xsd", xsd),
-                        new XAttribute(XNamespace.Xmlns + "xsi", xsd),
+                        new XAttribute(XNamespace.Xmlns + "xsi", xsi),
                         new XElement("Header",
                             new XElement("NoOfDataPoints", data.Data.Count),
                             new XElement("FileType", "LOG_TYPE_DATA"),

@@ -20,10 +20,10 @@ namespace DalroNia.ViewModels.Device
             {
                 switch (ReportType)
                 {
-                    case ReportType.DeviceDetails: return AppResources.DeviceInfoLabel;
-                    case ReportType.Data: return AppResources.DeviceDataLabel;
-                    // Only the text and XML types have group labels. The Excel and PDF types fall
-                    // through to "Unknown".
+                    case ReportType.DeviceDetails:
+                    case ReportType.DeviceDetailsPdf: return AppResources.DeviceInfoLabel;
+                    case ReportType.Data:
+                    case ReportType.DataExcel: return AppResources.DeviceDataLabel;
                     default: return "Unknown";
                 }
             }

@@ -334,6 +334,9 @@ namespace DalroNia.ViewModels.Device
             {
                 DeviceDetailsReports.Remove(report);
             }
+
+            RaisePropertyChanged(nameof(NoDataReports));
+            RaisePropertyChanged(nameof(NoDeviceDetailsReports));
         }
 
         public override async void OnNavigatedTo(INavigationParameters parameters)
@@ -394,8 +397,7 @@ namespace DalroNia.ViewModels.Device
                 }
             }
 
-            // The No... flags are raised only here, so later inserts or removals do not update
-            // them.
+            // The No... flags are raised here and after a delete.
             RaisePropertyChanged(nameof(NoDataReports));
             RaisePropertyChanged(nameof(NoDeviceDetailsReports));
 
