@@ -14,14 +14,19 @@ namespace DalroNia.Tests
         private static string Meter(string name) => Path.Combine(AppContext.BaseDirectory, name);
 
         [Fact]
-        public void PairingAndConnectingShowsLiveReadingsGaugeAndDiagnosticsTheBannerLeadsBackAndDisconnectLeavesConnect()
+        public void PairingConnectsThePairedMeterThoughAnotherIsPickedMeanwhileShowsLiveReadingsGaugeAndDiagnosticsTheBannerLeadsBackAndDisconnectLeavesConnect()
         {
             var data = PhoneScript.NewDataDir();
             var gauge = Path.Combine(data, "gauge.png");
+            var bare = Path.Combine(data, "bare.json");
+            File.WriteAllText(bare, File.ReadAllText(Meter("meter-ppmv.json")).Replace("DalroNia-0117", "DalroNia").Replace("44:66", "44:77"));
             var output = PhoneScript.Run(data,
-                ToTheMeter.Replace("0117", "0042") + $"wait 12\npng {gauge}\ntap Menu\ntap Settings\ntap device_toolbar_icon.png\ntap °C\nwait 2.5\ntap Disconnect\nwait 3",
-                "--meter", Meter("meter-dewpoint.json"), "--meter", Meter("meter-ppmv.json"));
+                ToTheMeter.Replace("0117", "0042") + $"tap 0117\nwait 12\npng {gauge}\ntap Menu\ntap Settings\ntap device_toolbar_icon.png\ntap °C\nwait 2.5\ntap Disconnect\nwait 3",
+                "--meter", Meter("meter-dewpoint.json"), "--meter", Meter("meter-ppmv.json"), "--meter", bare);
 
+            var listed = PhoneScript.After(output, "wait 2\n");
+            Assert.Contains("[Item] Unknown device name |", listed);
+            Assert.Contains("[Item] 0042 |", listed);
             var reading = PhoneScript.After(output, "wait 12\n");
             Assert.Contains("[Page] 0042", reading);
             Assert.Matches(@"\[Label\] -4\d\.\d\n  \[Label\] °C\n  \[Label\] at ambient pressure\n  \[Label\] \d+\.\d\d ppm\(V\)", reading);
@@ -50,16 +55,17 @@ namespace DalroNia.Tests
         }
 
         [Fact]
-        public void TheGraphLineEndsAtTheLatestReadingOnTheRightEdge()
+        public void TheGraphOfAMeterInMilligramsPerCubicMetreEndsAtTheLatestReadingOnTheRightEdge()
         {
             var data = PhoneScript.NewDataDir();
-            var rising = Path.Combine(data, "rising.json");
+            var meter = Path.Combine(data, "mgm3.json");
             var readings = "\"readings\": [" + string.Join(", ", Enumerable.Range(1, 40)) + "]";
-            File.WriteAllText(rising, new Regex(@"""readings"": \[[^\]]*\]").Replace(File.ReadAllText(Meter("meter-ppmv.json")), readings, 1));
+            File.WriteAllText(meter, new Regex(@"""readings"": \[[^\]]*\]").Replace(File.ReadAllText(Meter("meter-ppmv.json")), readings, 1).Replace("\"units\": 2", "\"units\": 4"));
             var graph = Path.Combine(data, "graph.png");
 
-            var output = PhoneScript.Run(data, ToTheMeter + $"wait 2\ntap Graph display\nwait 4\npng {graph}", "--meter", rising);
+            var output = PhoneScript.Run(data, ToTheMeter + $"wait 2\ntap Graph display\nwait 4\npng {graph}", "--meter", meter);
 
+            Assert.Contains("[Label] mg/m³", PhoneScript.After(output, "wait 2"));
             Assert.Contains("[Page] SAPD device data graph", PhoneScript.After(output, "wait 4"));
             using (var bitmap = SKBitmap.Decode(graph))
             {

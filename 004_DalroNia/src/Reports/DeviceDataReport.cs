@@ -14,8 +14,8 @@ namespace DalroNia.Reports
         /// </summary>
         public static async Task WriteDeviceDataAsync(Stream stream, DeviceDataReportData data)
         {
-            // Both the xsd and xsi prefixes are bound to the same namespace URI as written here.
             var xsd = (XNamespace)"http://www.w3.org/2001/XMLSchema";
+            var xsi = (XNamespace)"http://www.w3.org/2001/XMLSchema-instance";
 
             var logDataElement = new XElement("Data");
 
@@ -24,15 +24,15 @@ namespace DalroNia.Reports
                 var dataElement = new XElement("LogData");
 
                 // Rounds each value to 3 decimals, away from zero, e.g. 1.2345 becomes "1.235".
-                // ToString uses the current culture, so the decimal separator may vary.
-                dataElement.Add(new XElement("Value", System.Math.Round(value, 3, System.MidpointRounding.AwayFromZero).ToString("0.000")));
+                // ToString uses the invariant culture, so the decimal separator is always a point.
+                dataElement.Add(new XElement("Value", System.Math.Round(value, 3, System.MidpointRounding.AwayFromZero).ToString("0.000", System.Globalization.CultureInfo.InvariantCulture)));
                 logDataElement.Add(dataElement);
             }
 
             var xDoc = new XDocument(
                     new XElement("Log",
                         new XAttribute(XNamespace.Xmlns + "xsd", xsd),
-                        new XAttribute(XNamespace.Xmlns + "xsi", xsd),
+                        new XAttribute(XNamespace.Xmlns + "xsi", xsi),
                         new XElement("Header",
                             new XElement("NoOfDataPoints", data.Data.Count),
                             new XElement("FileType", "LOG_TYPE_DATA"),

@@ -833,9 +833,9 @@ namespace DalroNia.ViewModels.Device
                 {
                     Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
                     {
-                        // A "dalronia" prefix of 9 characters is removed in any case. For
-                        // example, "DalroNia-0042" becomes "-0042".
-                        Title = serialNumber.StartsWith("dalronia", StringComparison.CurrentCultureIgnoreCase) ? serialNumber.Substring(9) : serialNumber;
+                        // A "dalronia" prefix of 9 characters, its separator included, is removed in
+                        // any case. For example, "DalroNia-0042" becomes "0042".
+                        Title = serialNumber.StartsWith("dalronia", StringComparison.CurrentCultureIgnoreCase) ? serialNumber.Substring(Math.Min(9, serialNumber.Length)) : serialNumber;
                     });
                 }
 

@@ -23,11 +23,11 @@ namespace DalroNia.ViewModels.Device
                     return;
                 }
 
-                // Strips a leading "dalronia" (any case) so only the suffix shows, e.g.
-                // "DalroNia-0042" becomes "-0042".
+                // Strips a leading "dalronia" (any case) and its separator so only the suffix
+                // shows, e.g. "DalroNia-0042" becomes "0042"; a bare "DalroNia" leaves no name.
                 if (value.StartsWith("dalronia", StringComparison.InvariantCultureIgnoreCase))
                 {
-                    _name = value[9..];
+                    _name = value[Math.Min(9, value.Length)..];
                     return;
                 }
 
