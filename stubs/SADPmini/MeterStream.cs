@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
+using System.Threading.Tasks;
 
 namespace SADPmini
 {
@@ -10,7 +11,7 @@ namespace SADPmini
     /// Duplex stream of one session with a <see cref="Meter"/>. Written bytes are parsed as request frames; each
     /// answered request queues its reply frame, which Read returns. Write never blocks; Read blocks until reply bytes
     /// are there, and returns 0 (end of stream) once the session has ended (exit command, meter gone silent, or
-    /// the stream disposed) and every queued byte has been read.
+    /// the stream disposed) and every queued byte has been read. ReadAsync does the same without holding a thread.
     /// </summary>
     internal sealed class MeterStream : Stream
     {
@@ -20,6 +21,7 @@ namespace SADPmini
         private readonly Queue<byte> _outgoing = new Queue<byte>();
         private readonly object _lock = new object();
         private bool _disposed;
+        private TaskCompletionSource<bool> _changed = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
 
         public MeterStream(Meter meter)
         {
@@ -52,6 +54,7 @@ namespace SADPmini
                     }
                 }
                 Monitor.PulseAll(_lock);
+                Signal();
             }
         }
 
@@ -74,6 +77,27 @@ namespace SADPmini
             }
         }
 
+        /// <summary>Completes at once from queued reply bytes; otherwise waits, on no thread, for the next Write or Dispose.</summary>
+        public override async Task<int> ReadAsync(byte[] buffer, int offset, int count, CancellationToken cancellationToken)
+        {
+            while (true)
+            {
+                Task changed;
+                lock (_lock)
+                {
+                    if (count == 0 || _outgoing.Count > 0 || _session.Ended || _disposed) return Read(buffer, offset, count);
+                    changed = _changed.Task;
+                }
+                await changed;
+            }
+        }
+
+        private void Signal()
+        {
+            _changed.SetResult(true);
+            _changed = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+        }
+
         public override void Flush() { }
 
         public override long Seek(long offset, SeekOrigin origin) => throw new NotSupportedException();
@@ -87,6 +111,7 @@ namespace SADPmini
                 _disposed = true;
                 _outgoing.Clear();
                 Monitor.PulseAll(_lock);
+                Signal();
             }
             base.Dispose(disposing);
         }
