@@ -58,8 +58,8 @@ namespace DalroNia.Droid.Bluetooth
                     }
                     break;
                 case BluetoothDevice.ActionAclConnected:
-                    var device1 = (BluetoothDevice)intent.GetParcelableExtra(BluetoothDevice.ExtraDevice);
-                    if (device1.BondState == Bond.Bonding)
+                    var connectedDevice = (BluetoothDevice)intent.GetParcelableExtra(BluetoothDevice.ExtraDevice);
+                    if (connectedDevice.BondState == Bond.Bonding)
                     {
                         _isRebondingOnConnect = true;
                     }
@@ -70,7 +70,7 @@ namespace DalroNia.Droid.Bluetooth
                     // Connections from unbonded devices are never reported; if bonding is still
                     // running, the flag stays set and the bond-state broadcast reports the connect
                     // instead.
-                    if (device1.BondState != Bond.Bonded)
+                    if (connectedDevice.BondState != Bond.Bonded)
                     {
                         return;
                     }
@@ -80,9 +80,9 @@ namespace DalroNia.Droid.Bluetooth
                     break;
 
                 case BluetoothDevice.ActionAclDisconnected:
-                    var device2 = (BluetoothDevice)intent.GetParcelableExtra(BluetoothDevice.ExtraDevice);
+                    var disconnectedDevice = (BluetoothDevice)intent.GetParcelableExtra(BluetoothDevice.ExtraDevice);
                     // Mirrors the connect rule: only bonded devices raise DeviceDisconnected.
-                    if (device2.BondState != Bond.Bonded)
+                    if (disconnectedDevice.BondState != Bond.Bonded)
                     {
                         return;
                     }
@@ -106,7 +106,7 @@ namespace DalroNia.Droid.Bluetooth
                     }
                     break;
                 case BluetoothDevice.ActionBondStateChanged:
-                    var device4 = (BluetoothDevice)intent.GetParcelableExtra(BluetoothDevice.ExtraDevice);
+                    var bondChangedDevice = (BluetoothDevice)intent.GetParcelableExtra(BluetoothDevice.ExtraDevice);
                     var bondState = (Bond)intent.GetIntExtra(BluetoothDevice.ExtraBondState, int.MinValue);
                     var prevBondState = (Bond)intent.GetIntExtra(BluetoothDevice.ExtraPreviousBondState, int.MinValue);
                     // Only the Bonding-to-Bonded and Bonded-to-None transitions raise events;
@@ -120,12 +120,12 @@ namespace DalroNia.Droid.Bluetooth
                         }
                         else
                         {
-                            OnPaired(device4);
+                            OnPaired(bondChangedDevice);
                         }
                     }
                     else if (bondState == Bond.None && prevBondState == Bond.Bonded)
                     {
-                        OnUnPaired(device4);
+                        OnUnPaired(bondChangedDevice);
                     }
                     break;
             }
