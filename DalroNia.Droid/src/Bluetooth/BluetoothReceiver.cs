@@ -91,7 +91,6 @@ namespace DalroNia.Droid.Bluetooth
                     break;
 
                 case BluetoothDevice.ActionPairingRequest:
-                    var device3 = (BluetoothDevice)intent.GetParcelableExtra(BluetoothDevice.ExtraDevice);
                     break;
 
                 case BluetoothDevice.ActionFound:
