@@ -172,13 +172,13 @@ namespace DalroNia.Droid.Files
                 using var fileStream = GetExternalFileStream(_path);
 
                 byte[] buffer = new byte[2048];
-                int num;
+                int bytesRead;
 
                 // Copies 2048 bytes at a time until Read returns 0, so any file size works without
                 // loading it all.
-                while ((num = fileStream.Read(buffer, 0, buffer.Length)) > 0)
+                while ((bytesRead = fileStream.Read(buffer, 0, buffer.Length)) > 0)
                 {
-                    fileOutputStream.Write(buffer, 0, num);
+                    fileOutputStream.Write(buffer, 0, bytesRead);
                 }
 
                 fileOutputStream.Close();
