@@ -94,10 +94,10 @@ namespace DalroNia.Droid.Files
         {
             // Names are resolved inside the app's own Downloads folder on external storage, which
             // needs no storage permission.
-            var directory = System.IO.Path.Combine(_activity.GetExternalFilesDir(global::Android.OS.Environment.DirectoryDownloads).ToString(), fileName);
+            var filePath = System.IO.Path.Combine(_activity.GetExternalFilesDir(global::Android.OS.Environment.DirectoryDownloads).ToString(), fileName);
 
             // OpenOrCreate means a missing file yields an empty stream rather than an exception.
-            return new FileStream(directory, FileMode.OpenOrCreate);
+            return new FileStream(filePath, FileMode.OpenOrCreate);
         }
 
         public void DeleteFile(string fileName)
