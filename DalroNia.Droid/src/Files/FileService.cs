@@ -120,7 +120,7 @@ namespace DalroNia.Droid.Files
 
             // ExtraInitialUri exists from API 26 on; older versions are given no starting
             // location.
-            if ((int)Build.VERSION.SdkInt >= 26)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
                 intent.PutExtra(global::Android.Provider.DocumentsContract.ExtraInitialUri, global::Android.Net.Uri.Parse("/Documents"));
             }
