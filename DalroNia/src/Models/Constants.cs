@@ -73,8 +73,7 @@ namespace DalroNia.Models
         public const int SADPMINI_PID = 0xFB78;
 
         /// <summary>
-        /// These byte counts are the values DeviceInfo.FlashSizeToString matches against; changing
-        /// them here does not change that method.
+        /// These byte counts are the values DeviceInfo.FlashSizeToString matches against.
         /// </summary>
         public const int FLASH_SIZE_4M = 524288;   // 512Kb
         public const int FLASH_SIZE_8M = 1048576;   // 1Mb

@@ -52,9 +52,9 @@ namespace DalroNia.Models.Bluetooth
 		{
 			switch (FlashSize)
 			{
-				case (1048576):
+				case Constants.FLASH_SIZE_8M:
 					return "1Mb";
-				case (2097152):
+				case Constants.FLASH_SIZE_16M:
 					return "2Mb";
 				default:
 					return "500k";
