@@ -279,7 +279,7 @@ namespace DalroNia.Models.Bluetooth
 			{
 				// Only the low 8 bits of extract matter to the check on bit 7, so its higher bits
 				// can be ignored.
-				int extract = (int)(dataPtr[i++]);
+				int extract = dataPtr[i++];
 				for (int tempI = 8; tempI > 0; tempI--)
 				{
 					int sum = (crc >> 8) ^ extract;
