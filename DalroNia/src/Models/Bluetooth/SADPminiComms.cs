@@ -88,7 +88,7 @@ namespace DalroNia.Models.Bluetooth
             {
                 // State machine: IDLE waits for STX, GOT_STX expects the 64 length marker, and RX
                 // collects 64 data bytes plus 2 checksum bytes.
-                int state = (int)Enums.BTH_RX_STATE.IDLE;           // wait for STX
+                Enums.BTH_RX_STATE state = Enums.BTH_RX_STATE.IDLE;           // wait for STX
                 DateTime now = DateTime.Now;
                 Task timeout = Task.Delay(TimeSpan.FromSeconds(1));
 
@@ -104,21 +104,21 @@ namespace DalroNia.Models.Bluetooth
                     if (_streams.mmInStream.CanRead)
                     {
 
-                        switch ((Enums.BTH_RX_STATE)state)
+                        switch (state)
                         {
                             case Enums.BTH_RX_STATE.IDLE:
                                 if (await ReadByteAsync(timeout) == (int)SPECIAL_CHARACTERS.STX)
                                 {
-                                    state = (int)Enums.BTH_RX_STATE.GOT_STX;
+                                    state = Enums.BTH_RX_STATE.GOT_STX;
                                 }
                                 break;
                             case Enums.BTH_RX_STATE.GOT_STX:
                                 // Any byte other than the length marker drops back to hunting for
                                 // STX.
-                                state = (int)Enums.BTH_RX_STATE.IDLE;
+                                state = Enums.BTH_RX_STATE.IDLE;
                                 if (await ReadByteAsync(timeout) == (int)SPECIAL_CHARACTERS.LEN_64)
                                 {
-                                    state = (int)Enums.BTH_RX_STATE.RX;
+                                    state = Enums.BTH_RX_STATE.RX;
                                     rxBuffer[0] = 64;
                                     idx = 1;
                                 }
@@ -129,7 +129,7 @@ namespace DalroNia.Models.Bluetooth
                                 // STX search within the same time limit.
                                 if (idx > 66)
                                 {
-                                    state = (int)Enums.BTH_RX_STATE.IDLE;
+                                    state = Enums.BTH_RX_STATE.IDLE;
                                     if (await ReadByteAsync(timeout) == (int)SPECIAL_CHARACTERS.ETL)
                                     {
                                         ushort chk16 = Checksum.CalcChecksum(ref rxBuffer, 0, 65);
