@@ -51,7 +51,7 @@ namespace DalroNia.Models.Bluetooth
             {
 
                 _bluetoothTxBuffer[0] = (byte)SPECIAL_CHARACTERS.STX;
-                _bluetoothTxBuffer[1] = (byte)(64);             // msg length
+                _bluetoothTxBuffer[1] = (byte)SPECIAL_CHARACTERS.LEN_64;             // msg length
 
                 Array.Copy(txBuff, 1, _bluetoothTxBuffer, 2, 64);
 
@@ -119,7 +119,7 @@ namespace DalroNia.Models.Bluetooth
                                 if (await ReadByteAsync(timeout) == (int)SPECIAL_CHARACTERS.LEN_64)
                                 {
                                     state = Enums.BTH_RX_STATE.RX;
-                                    rxBuffer[0] = 64;
+                                    rxBuffer[0] = (byte)SPECIAL_CHARACTERS.LEN_64;
                                     idx = 1;
                                 }
                                 break;
