@@ -25,12 +25,12 @@ namespace DalroNia.Models.Bluetooth
         private Task<int> _pendingRead;
         private readonly byte[] _readByte = new byte[1];
 
-        public SADPminiComms(IDiagnosticsService diagnosticsService, ISocketStreams service)
+        public SADPminiComms(IDiagnosticsService diagnosticsService, ISocketStreams streams)
         {
             _diagnosticsService = diagnosticsService;
             _diagnosticsService.WriteLine("SADPminiComms::SADPminiComms()");
 
-            _streams = service;
+            _streams = streams;
             // Frame layout by index: 0 STX, 1 length, 2..65 data, 66..67 checksum, 68 ETL. This
             // buffer is reused on every send, so concurrent writes would share it.
             _bluetoothTxBuffer = new byte[69];        // 64 + STX + length + checksum16 + ETL
