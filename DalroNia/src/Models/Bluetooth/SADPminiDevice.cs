@@ -114,7 +114,7 @@ namespace DalroNia.Models.Bluetooth
 
             // Home Page
             Array.Clear(_outputBuffer, 1, 64);
-            _outputBuffer[1] = 1;
+            _outputBuffer[1] = (byte)Enums.COMMAND.CMD_QUERY;
 
             returnValue = DeviceComms.WriteReportToDevice(ref _outputBuffer);
             if (returnValue == Enums.COMMS_STATUS.COMMS_SUCCESS)
@@ -177,7 +177,7 @@ namespace DalroNia.Models.Bluetooth
 
             // Settings Home Page
             Array.Clear(_outputBuffer, 1, 64);
-            _outputBuffer[1] = 2;
+            _outputBuffer[1] = (byte)Enums.COMMAND.CMD_READ_SETTINGS;
 
             returnValue = DeviceComms.WriteReportToDevice(ref _outputBuffer);
             if (returnValue == Enums.COMMS_STATUS.COMMS_SUCCESS)
@@ -260,7 +260,7 @@ namespace DalroNia.Models.Bluetooth
             // Settings Home Page
             Array.Clear(_outputBuffer, 1, 64);
             Structs.stSettings Settings = new Structs.stSettings();
-            Settings.Command = 3;
+            Settings.Command = (byte)Enums.COMMAND.CMD_SAVE_SETTINGS;
 
             // The held settings are written back in the layout ReadSettings reads them from.
             Settings.Units = (byte)ConfigSettings.Units1;
@@ -339,7 +339,7 @@ namespace DalroNia.Models.Bluetooth
 
             // AutoCal Page
             Array.Clear(_outputBuffer, 1, 64);
-            _outputBuffer[1] = 4;
+            _outputBuffer[1] = (byte)Enums.COMMAND.CMD_READ_AUTOCAL;
 
             returnValue = DeviceComms.WriteReportToDevice(ref _outputBuffer);
             if (returnValue == Enums.COMMS_STATUS.COMMS_SUCCESS)
@@ -398,7 +398,7 @@ namespace DalroNia.Models.Bluetooth
 
                 // Calibration Page
                 Array.Clear(_outputBuffer, 1, 64);
-                _outputBuffer[1] = 12;
+                _outputBuffer[1] = (byte)Enums.COMMAND.CMD_READ_CAL_CERT;
                 _outputBuffer[2] = 0; //channel number, zero for now
                 // Byte 3 selects the certificate: 0 for the current one, 1 for any other
                 // certificate type.
@@ -454,8 +454,8 @@ namespace DalroNia.Models.Bluetooth
                         cert.DewpointReadings[1].Time = (new DateTime(1970, 1, 1)).AddSeconds(CalCert1.TimeDate2);
 
                         // Request part two
-                        _outputBuffer[1] = 35;
-                        _outputBuffer[2] = 12;
+                        _outputBuffer[1] = (byte)Enums.COMMAND.CMD_SEND_NEXT_PACKET;
+                        _outputBuffer[2] = (byte)Enums.COMMAND.CMD_READ_CAL_CERT;
                         returnValue = DeviceComms.WriteReportToDevice(ref _outputBuffer);
                         if (returnValue == Enums.COMMS_STATUS.COMMS_SUCCESS)
                         {
@@ -487,8 +487,8 @@ namespace DalroNia.Models.Bluetooth
                                 cert.DewpointReadings[6].Time = (new DateTime(1970, 1, 1)).AddSeconds(CalCert2.TimeDate7);
 
                                 // Request Part Three
-                                _outputBuffer[1] = 35;
-                                _outputBuffer[2] = 12;
+                                _outputBuffer[1] = (byte)Enums.COMMAND.CMD_SEND_NEXT_PACKET;
+                                _outputBuffer[2] = (byte)Enums.COMMAND.CMD_READ_CAL_CERT;
                                 returnValue = DeviceComms.WriteReportToDevice(ref _outputBuffer);
                                 if (returnValue == Enums.COMMS_STATUS.COMMS_SUCCESS)
                                 {
@@ -558,7 +558,7 @@ namespace DalroNia.Models.Bluetooth
 
             _diagnosticsService.WriteLine("SADPminiDevice::PollingRead() #" + _sequenceNumber.ToString());
             Array.Clear(_outputBuffer, 1, 64);
-            _outputBuffer[1] = 5;
+            _outputBuffer[1] = (byte)Enums.COMMAND.CMD_POLL_READ;
             _outputBuffer[2] = _sequenceNumber;
 
             returnValue = DeviceComms.WriteReportToDevice(ref _outputBuffer);
@@ -636,7 +636,7 @@ namespace DalroNia.Models.Bluetooth
         {
             _diagnosticsService.WriteLine("SADPminiDevice::Exit()");
             Array.Clear(_outputBuffer, 1, 64);
-            _outputBuffer[1] = 29;
+            _outputBuffer[1] = (byte)Enums.COMMAND.CMD_RESET_EXIT;
 
             return DeviceComms.WriteReportToDevice(ref _outputBuffer);
         }
