@@ -142,7 +142,7 @@ namespace DalroNia.Models.Bluetooth
                     {
                         DeviceDetails.BTMACAddress = ((new string(QueryAnswer.BTMACAddress)).TrimEnd('\0'));
                     }
-                    DeviceDetails.FlashSize = (uint)(QueryAnswer.FlashSize);
+                    DeviceDetails.FlashSize = QueryAnswer.FlashSize;
                     DeviceDetails.FeatureFlags = (Enums.FEATURES)(QueryAnswer.FeatureFlags);
                     DeviceDetails.CalibrationFlags = (Enums.CAL_FLAGS)(QueryAnswer.CalCertFlags);
                     DeviceDetails.IsAdcDebug = Convert.ToBoolean(QueryAnswer.IsADCDebug);
@@ -424,7 +424,7 @@ namespace DalroNia.Models.Bluetooth
 
                         // A first byte of 255 or 0 means no instrument number is stored, so an
                         // empty string is used instead of decoding the field.
-                        if (CalCert1.InstrumentNumber[0] == (byte)255 || CalCert1.InstrumentNumber[0] == (byte)0)
+                        if (CalCert1.InstrumentNumber[0] == 255 || CalCert1.InstrumentNumber[0] == 0)
                         {
                             cert.InstrumentNumber = string.Empty;
                         }
@@ -436,7 +436,7 @@ namespace DalroNia.Models.Bluetooth
                         cert.SensorNumber = CalCert1.SensorNumber;
                         // The point count comes from the device and is stored as reported; the
                         // twelve reading slots below are filled regardless of it.
-                        cert.NumberOfPoints = (int)CalCert1.numberOfreadings;
+                        cert.NumberOfPoints = CalCert1.numberOfreadings;
 
                         cert.SensorLimitHigh = CalCert1.SensorLimitHigh;
                         cert.SensorLimitLow = CalCert1.SensorLimitLow;
@@ -580,10 +580,10 @@ namespace DalroNia.Models.Bluetooth
                         StatusRegs.BluetoothErrors = (Enums.BTH_ERRORS)PollAnswer.BluetoothErrorFlags;
                         Readings.Sensor = PollAnswer.Sensor;
                         Readings.ADCvalue = PollAnswer.ADCvalue;
-                        Readings.SensorDPC = (float)PollAnswer.SensorDPC;
-                        Readings.SensorSub = (float)PollAnswer.SensorSub;
-                        Readings.SensorMain = (float)PollAnswer.SensorMain;
-                        Readings.VirtualPressure = (float)PollAnswer.VirtualPressure;
+                        Readings.SensorDPC = PollAnswer.SensorDPC;
+                        Readings.SensorSub = PollAnswer.SensorSub;
+                        Readings.SensorMain = PollAnswer.SensorMain;
+                        Readings.VirtualPressure = PollAnswer.VirtualPressure;
                         Readings.BatteryStatus = PollAnswer.BatteryStatus;
                         Readings.TimeDate = PollAnswer.DateTime;
                         Readings.MemoryPercentage = PollAnswer.MemoryPercentage;
