@@ -376,11 +376,7 @@ namespace DalroNia.Models.Bluetooth
         /// </summary>
         public async Task<Enums.COMMS_STATUS> ReadCurrentCalCert(Enums.CERT_TYPE type = Enums.CERT_TYPE.CERT_CURRENT)
         {
-            Enums.COMMS_STATUS returnValue;
-
-            returnValue = await ReadCalibrationCert(type, CurrentCalCert);
-
-            return returnValue;
+            return await ReadCalibrationCert(type, CurrentCalCert);
         }
 
         /// <summary>
