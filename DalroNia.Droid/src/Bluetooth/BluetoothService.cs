@@ -354,7 +354,7 @@ namespace DalroNia.Droid.Bluetooth
             {
                 try
                 {
-                    if (await _dalroNia.ReadOnConnectInformtion() == COMMS_STATUS.COMMS_OK)
+                    if (await _dalroNia.ReadOnConnectInformation() == COMMS_STATUS.COMMS_OK)
                     {
                         settings = _dalroNia.ConfigSettings;
                     }

@@ -79,7 +79,7 @@ namespace DalroNia.Models.Bluetooth
         /// Reads identity first and then settings, stopping at the first failure and returning its
         /// status.
         /// </summary>
-        public async Task<Enums.COMMS_STATUS> ReadOnConnectInformtion()
+        public async Task<Enums.COMMS_STATUS> ReadOnConnectInformation()
         {
             Enums.COMMS_STATUS returnValue;
 

@@ -240,7 +240,7 @@ namespace DalroNia.ViewModels.Device
 			}
 			_bluetoothService.StartDiscovery();
 			// Paired devices are listed as well, since discovery may not report them.
-			LoadPariedDevices();
+			LoadPairedDevices();
 		}
 		/// <summary>
 		/// Called from the timer thread and directly from Connect; a state of null is passed by
@@ -328,7 +328,7 @@ namespace DalroNia.ViewModels.Device
 			// Unpairing also clears the pairing flag so Connect can be used again.
 			IsPairing = false;
 		}
-		private void LoadPariedDevices()
+		private void LoadPairedDevices()
 		{
 			var devices = _bluetoothService.GetPairedDevices();
 			foreach (var device in devices)
