@@ -537,7 +537,7 @@ namespace DalroNia.ViewModels.Device
 
             // All concentration forms are computed at once from the device value and unit. The
             // preferred unit then picks one of them.
-            var done = Calculations.GetConcentrationCalculations(value, _preferencesService.NaturalGas, bluetoothUnit, Convert.ToDouble(_settings.GasWeight));
+            var calculations = Calculations.GetConcentrationCalculations(value, _preferencesService.NaturalGas, bluetoothUnit, Convert.ToDouble(_settings.GasWeight));
 
             // Without an override, the display keeps the device unit.
             var preferenceUnit = _preferencesService.OverrideDeviceUnits ? _preferencesService.ConcentrationUnit : bluetoothUnit;
@@ -553,7 +553,7 @@ namespace DalroNia.ViewModels.Device
             switch (preferenceUnit)
             {
                 case "ppmv":
-                    gasValue = done.PpmVolume;
+                    gasValue = calculations.PpmVolume;
                     gasUnit = Collections.UnitCodeLookup["ppmv"];
                     gasTarget = "ppmv";
                     gasParam = string.Empty;
@@ -561,7 +561,7 @@ namespace DalroNia.ViewModels.Device
                     gasMax = 100000;
                     break;
                 case "ppmw":
-                    gasValue = done.PpmWeight;
+                    gasValue = calculations.PpmWeight;
                     gasUnit = Collections.UnitCodeLookup["ppmw"];
                     gasTarget = "ppmw";
                     gasParam = string.Format(AppResources.MolecularWeightLabel, _settings.GasWeight);
@@ -569,7 +569,7 @@ namespace DalroNia.ViewModels.Device
                     gasMax = 100000;
                     break;
                 case "mgm3":
-                    gasValue = done.AbsHumidity;
+                    gasValue = calculations.AbsHumidity;
                     gasUnit = Collections.UnitCodeLookup["mgm3"];
                     gasTarget = "mgm3";
                     gasParam = string.Empty;
@@ -577,7 +577,7 @@ namespace DalroNia.ViewModels.Device
                     gasMax = 10000;
                     break;
                 case "lbmmscf":
-                    gasValue = done.LbsPerMmscf;
+                    gasValue = calculations.LbsPerMmscf;
                     gasUnit = Collections.UnitCodeLookup["lbmmscf"];
                     gasTarget = "lbmmscf";
                     gasParam = _settings.GasType == Models.Bluetooth.Enums.GAS_TYPE.NATURAL_GAS ? AppResources.InNaturalGasLabel : AppResources.InIdealGasLabel;
@@ -589,7 +589,7 @@ namespace DalroNia.ViewModels.Device
             Reading1ViewModel.ReadingValue = gasValue;
             // The gauge shows the dew point at atmospheric pressure, while the number shows the
             // concentration. That is why the scale limits are on a log scale.
-            Reading1ViewModel.ScaleValue = done.DewPointAtAtmospheric;
+            Reading1ViewModel.ScaleValue = calculations.DewPointAtAtmospheric;
             Reading1ViewModel.ReadingUnit = gasUnit;
             Reading1ViewModel.Unit = gasTarget;
             Reading1ViewModel.ReadingParameter = gasParam;
@@ -662,7 +662,7 @@ namespace DalroNia.ViewModels.Device
 
             var preferenceUnit = _preferencesService.OverrideDeviceUnits ? _preferencesService.ConcentrationUnit : bluetoothUnit;
 
-            var done = Calculations.GetConcentrationCalculations(data.SensorSub, _preferencesService.NaturalGas, bluetoothUnit, Convert.ToDouble(_settings.GasWeight));
+            var calculations = Calculations.GetConcentrationCalculations(data.SensorSub, _preferencesService.NaturalGas, bluetoothUnit, Convert.ToDouble(_settings.GasWeight));
 
             var gasValue = 0.0;
             var gasUnit = string.Empty;
@@ -672,25 +672,25 @@ namespace DalroNia.ViewModels.Device
             switch (preferenceUnit)
             {
                 case "ppmv":
-                    gasValue = done.PpmVolume;
+                    gasValue = calculations.PpmVolume;
                     gasUnit = Collections.UnitCodeLookup["ppmv"];
                     gasTarget = "ppmv";
                     gasParam = string.Empty;
                     break;
                 case "ppmw":
-                    gasValue = done.PpmWeight;
+                    gasValue = calculations.PpmWeight;
                     gasUnit = Collections.UnitCodeLookup["ppmw"];
                     gasTarget = "ppmw";
                     gasParam = string.Format(AppResources.MolecularWeightLabel, _settings.GasWeight);
                     break;
                 case "mgm3":
-                    gasValue = done.AbsHumidity;
+                    gasValue = calculations.AbsHumidity;
                     gasUnit = Collections.UnitCodeLookup["mgm3"];
                     gasTarget = "mgm3";
                     gasParam = string.Empty;
                     break;
                 case "lbmmscf":
-                    gasValue = done.LbsPerMmscf;
+                    gasValue = calculations.LbsPerMmscf;
                     gasUnit = Collections.UnitCodeLookup["lbmmscf"];
                     gasTarget = "lbmmscf";
                     gasParam = _settings.GasType == Models.Bluetooth.Enums.GAS_TYPE.NATURAL_GAS ? AppResources.InNaturalGasLabel : AppResources.InIdealGasLabel;
