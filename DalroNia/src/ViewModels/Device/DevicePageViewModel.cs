@@ -614,10 +614,10 @@ namespace DalroNia.ViewModels.Device
             }
 
             var unit = (_preferencesService.OverrideDeviceUnits && _preferencesService.TemperatureUnit == "degc") || _settings.Units2 == Models.Bluetooth.Enums.UNIT_TYPE.CTD ? "degc" : "degf";
-            var delta = unit == "degc" ? AppResources.DegCDewpointLabel : AppResources.DegFDewpointLabel;
+            var unitLabel = unit == "degc" ? AppResources.DegCDewpointLabel : AppResources.DegFDewpointLabel;
 
             Reading2ViewModel.ReadingValue = value;
-            Reading2ViewModel.ReadingUnit = delta;
+            Reading2ViewModel.ReadingUnit = unitLabel;
             Reading2ViewModel.Unit = unit;
 
             if (_settings.SetAtmosPressure2 == Models.Bluetooth.Enums.BOOLEAN.TRUE)
