@@ -299,7 +299,7 @@ namespace DalroNia.ViewModels.Device
 
                     // The report list is read, extended and written back whole under one key. An
                     // absent list starts out empty.
-                    var reports = await _storageService.Load("ReportsKey", new List<Models.Report>());
+                    var reports = await _storageService.Load(Models.Report.ReportsKey, new List<Models.Report>());
 
                     reports.Add(new Models.Report
                     {
@@ -309,7 +309,7 @@ namespace DalroNia.ViewModels.Device
                         ReportType = Models.ReportType.DeviceDetails
                     });
 
-                    await _storageService.Save("ReportsKey", reports);
+                    await _storageService.Save(Models.Report.ReportsKey, reports);
 
                     success = true;
                 }
@@ -374,7 +374,7 @@ namespace DalroNia.ViewModels.Device
                     await DeviceDataReport.WriteDeviceDataAsync(stream, _reportData);
                 }
 
-                var reports = await _storageService.Load("ReportsKey", new List<Models.Report>());
+                var reports = await _storageService.Load(Models.Report.ReportsKey, new List<Models.Report>());
 
                 reports.Add(new Models.Report
                 {
@@ -384,7 +384,7 @@ namespace DalroNia.ViewModels.Device
                     ReportType = Models.ReportType.Data
                 });
 
-                await _storageService.Save("ReportsKey", reports);
+                await _storageService.Save(Models.Report.ReportsKey, reports);
 
                 success = true;
             }

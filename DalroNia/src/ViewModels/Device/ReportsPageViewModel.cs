@@ -174,7 +174,7 @@ namespace DalroNia.ViewModels.Device
                     xlsxStream.Close();
 
                     // Reloads the stored list before adding, so the stored list stays whole.
-                    var reports = await _storageService.Load("ReportsKey", new List<Report>());
+                    var reports = await _storageService.Load(Report.ReportsKey, new List<Report>());
 
                     var excel = new Report
                     {
@@ -185,7 +185,7 @@ namespace DalroNia.ViewModels.Device
                     };
 
                     reports.Add(excel);
-                    await _storageService.Save("ReportsKey", reports);
+                    await _storageService.Save(Report.ReportsKey, reports);
 
                     excelReport = ReportViewModel.FromModel(excel);
                 }
@@ -258,7 +258,7 @@ namespace DalroNia.ViewModels.Device
                     outStream.Close();
                     pdfStream.Close();
 
-                    var reports = await _storageService.Load("ReportsKey", new List<Report>());
+                    var reports = await _storageService.Load(Report.ReportsKey, new List<Report>());
 
                     var pdf = new Report
                     {
@@ -269,7 +269,7 @@ namespace DalroNia.ViewModels.Device
                     };
 
                     reports.Add(pdf);
-                    await _storageService.Save("ReportsKey", reports);
+                    await _storageService.Save(Report.ReportsKey, reports);
 
                     pdfReport = ReportViewModel.FromModel(pdf);
                 }
@@ -319,12 +319,12 @@ namespace DalroNia.ViewModels.Device
 
             _fileService.DeleteFile(report.FileName);
 
-            var reports = await _storageService.Load("ReportsKey", new List<Report>());
+            var reports = await _storageService.Load(Report.ReportsKey, new List<Report>());
 
             // Removes every stored entry with this file name, including any duplicates.
             reports.RemoveAll(x => x.FileName == report.FileName);
 
-            await _storageService.Save("ReportsKey", reports);
+            await _storageService.Save(Report.ReportsKey, reports);
 
             if (report.ReportType == ReportType.Data || report.ReportType == ReportType.DataExcel)
             {
@@ -382,7 +382,7 @@ namespace DalroNia.ViewModels.Device
 
         private async Task LoadData()
         {
-            var reports = await _storageService.Load("ReportsKey", new List<Report>());
+            var reports = await _storageService.Load(Report.ReportsKey, new List<Report>());
 
             // Newest first. Types other than the four listed are skipped.
             foreach (var report in reports.OrderByDescending(r => r.Date).ToList())
