@@ -131,9 +131,9 @@ namespace DalroNia.ViewModels.Device
             // The unit's enum name, lowercased, is the unit key the calculation expects, e.g. PPMV
             // becomes "ppmv"; GM3 is the "mgm3" key, as on the device page.
             var calcUnit = _settings.Units1 == Enums.UNIT_TYPE.GM3 ? "mgm3" : _settings.Units1.ToString().ToLower();
-            // Atmospheric pressure is fixed at 101325 Pa and the third value at 21, regardless of
+            // Atmospheric pressure is fixed at 101325 Pa and ambient temperature at 21, regardless of
             // device settings.
-            var calculations = Calculations.GetConcentrationCalculations(data.SensorMain, _preferencesService.NaturalGas, calcUnit, Convert.ToDouble(_settings.GasWeight), 101325d, 21d);
+            var calculations = Calculations.GetConcentrationCalculations(data.SensorMain, _preferencesService.NaturalGas, calcUnit, Convert.ToDouble(_settings.GasWeight), Calculations.AtmosphericPressure, Calculations.AmbientTemperature);
 
             // Pick correct conversion value, based on reading type
             var readingUnit = _preferencesService.OverrideDeviceUnits ? _preferencesService.ConcentrationUnit : calcUnit;
