@@ -34,7 +34,7 @@ namespace DalroNia.ViewModels.Device
                     return;
                 }
 
-                (_readingValue) = value;
+                _readingValue = value;
             }
         }
 
