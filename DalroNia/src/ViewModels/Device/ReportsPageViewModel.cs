@@ -237,15 +237,15 @@ namespace DalroNia.ViewModels.Device
                     using var inStream = _storageService.OpenReadStream(report.FileName.Replace(".txt", ".json"));
                     using var str = new StreamReader(inStream, System.Text.Encoding.UTF8);
 
-                    var text = JsonConvert.DeserializeObject<DeviceDetailsReportData>(await str.ReadToEndAsync());
+                    var reportData = JsonConvert.DeserializeObject<DeviceDetailsReportData>(await str.ReadToEndAsync());
 
                     str.Close();
                     inStream.Close();
 
-                    // The saved file gets an ".html" extension, but it is recorded as InfoPdf.
+                    // The saved file gets an ".html" extension, but it is recorded as DeviceDetailsPdf.
                     var fileName = report.FileName.Replace(".txt", ".html");
 
-                    using var pdfStream = await _reportsService.CreateDeviceDetailsReport(text);
+                    using var pdfStream = await _reportsService.CreateDeviceDetailsReport(reportData);
                     using var outStream = _fileService.GetExternalFileStream(fileName);
 
                     var buffer = new byte[2048];
