@@ -25,12 +25,12 @@ namespace DalroNia.Models.Bluetooth
         private Task<int> _pendingRead;
         private readonly byte[] _readByte = new byte[1];
 
-        public SADPminiComms(IDiagnosticsService diagnosticsService, ISocketStreams service)
+        public SADPminiComms(IDiagnosticsService diagnosticsService, ISocketStreams streams)
         {
             _diagnosticsService = diagnosticsService;
             _diagnosticsService.WriteLine("SADPminiComms::SADPminiComms()");
 
-            _streams = service;
+            _streams = streams;
             // Frame layout by index: 0 STX, 1 length, 2..65 data, 66..67 checksum, 68 ETL. This
             // buffer is reused on every send, so concurrent writes would share it.
             _bluetoothTxBuffer = new byte[69];        // 64 + STX + length + checksum16 + ETL
@@ -51,7 +51,7 @@ namespace DalroNia.Models.Bluetooth
             {
 
                 _bluetoothTxBuffer[0] = (byte)SPECIAL_CHARACTERS.STX;
-                _bluetoothTxBuffer[1] = (byte)(64);             // msg length
+                _bluetoothTxBuffer[1] = (byte)SPECIAL_CHARACTERS.LEN_64;             // msg length
 
                 Array.Copy(txBuff, 1, _bluetoothTxBuffer, 2, 64);
 
@@ -88,7 +88,7 @@ namespace DalroNia.Models.Bluetooth
             {
                 // State machine: IDLE waits for STX, GOT_STX expects the 64 length marker, and RX
                 // collects 64 data bytes plus 2 checksum bytes.
-                int state = (int)Enums.BTH_RX_STATE.IDLE;           // wait for STX
+                Enums.BTH_RX_STATE state = Enums.BTH_RX_STATE.IDLE;           // wait for STX
                 DateTime now = DateTime.Now;
                 Task timeout = Task.Delay(TimeSpan.FromSeconds(1));
 
@@ -104,22 +104,22 @@ namespace DalroNia.Models.Bluetooth
                     if (_streams.mmInStream.CanRead)
                     {
 
-                        switch ((Enums.BTH_RX_STATE)state)
+                        switch (state)
                         {
                             case Enums.BTH_RX_STATE.IDLE:
                                 if (await ReadByteAsync(timeout) == (int)SPECIAL_CHARACTERS.STX)
                                 {
-                                    state = (int)Enums.BTH_RX_STATE.GOT_STX;
+                                    state = Enums.BTH_RX_STATE.GOT_STX;
                                 }
                                 break;
                             case Enums.BTH_RX_STATE.GOT_STX:
                                 // Any byte other than the length marker drops back to hunting for
                                 // STX.
-                                state = (int)Enums.BTH_RX_STATE.IDLE;
+                                state = Enums.BTH_RX_STATE.IDLE;
                                 if (await ReadByteAsync(timeout) == (int)SPECIAL_CHARACTERS.LEN_64)
                                 {
-                                    state = (int)Enums.BTH_RX_STATE.RX;
-                                    rxBuffer[0] = 64;
+                                    state = Enums.BTH_RX_STATE.RX;
+                                    rxBuffer[0] = (byte)SPECIAL_CHARACTERS.LEN_64;
                                     idx = 1;
                                 }
                                 break;
@@ -129,7 +129,7 @@ namespace DalroNia.Models.Bluetooth
                                 // STX search within the same time limit.
                                 if (idx > 66)
                                 {
-                                    state = (int)Enums.BTH_RX_STATE.IDLE;
+                                    state = Enums.BTH_RX_STATE.IDLE;
                                     if (await ReadByteAsync(timeout) == (int)SPECIAL_CHARACTERS.ETL)
                                     {
                                         ushort chk16 = Checksum.CalcChecksum(ref rxBuffer, 0, 65);

@@ -79,7 +79,7 @@ namespace DalroNia.Models.Bluetooth
         /// Reads identity first and then settings, stopping at the first failure and returning its
         /// status.
         /// </summary>
-        public async Task<Enums.COMMS_STATUS> ReadOnConnectInformtion()
+        public async Task<Enums.COMMS_STATUS> ReadOnConnectInformation()
         {
             Enums.COMMS_STATUS returnValue;
 
@@ -114,7 +114,7 @@ namespace DalroNia.Models.Bluetooth
 
             // Home Page
             Array.Clear(_outputBuffer, 1, 64);
-            _outputBuffer[1] = 1;
+            _outputBuffer[1] = (byte)Enums.COMMAND.CMD_QUERY;
 
             returnValue = DeviceComms.WriteReportToDevice(ref _outputBuffer);
             if (returnValue == Enums.COMMS_STATUS.COMMS_SUCCESS)
@@ -142,7 +142,7 @@ namespace DalroNia.Models.Bluetooth
                     {
                         DeviceDetails.BTMACAddress = ((new string(QueryAnswer.BTMACAddress)).TrimEnd('\0'));
                     }
-                    DeviceDetails.FlashSize = (uint)(QueryAnswer.FlashSize);
+                    DeviceDetails.FlashSize = QueryAnswer.FlashSize;
                     DeviceDetails.FeatureFlags = (Enums.FEATURES)(QueryAnswer.FeatureFlags);
                     DeviceDetails.CalibrationFlags = (Enums.CAL_FLAGS)(QueryAnswer.CalCertFlags);
                     DeviceDetails.IsAdcDebug = Convert.ToBoolean(QueryAnswer.IsADCDebug);
@@ -177,7 +177,7 @@ namespace DalroNia.Models.Bluetooth
 
             // Settings Home Page
             Array.Clear(_outputBuffer, 1, 64);
-            _outputBuffer[1] = 2;
+            _outputBuffer[1] = (byte)Enums.COMMAND.CMD_READ_SETTINGS;
 
             returnValue = DeviceComms.WriteReportToDevice(ref _outputBuffer);
             if (returnValue == Enums.COMMS_STATUS.COMMS_SUCCESS)
@@ -260,7 +260,7 @@ namespace DalroNia.Models.Bluetooth
             // Settings Home Page
             Array.Clear(_outputBuffer, 1, 64);
             Structs.stSettings Settings = new Structs.stSettings();
-            Settings.Command = 3;
+            Settings.Command = (byte)Enums.COMMAND.CMD_SAVE_SETTINGS;
 
             // The held settings are written back in the layout ReadSettings reads them from.
             Settings.Units = (byte)ConfigSettings.Units1;
@@ -339,7 +339,7 @@ namespace DalroNia.Models.Bluetooth
 
             // AutoCal Page
             Array.Clear(_outputBuffer, 1, 64);
-            _outputBuffer[1] = 4;
+            _outputBuffer[1] = (byte)Enums.COMMAND.CMD_READ_AUTOCAL;
 
             returnValue = DeviceComms.WriteReportToDevice(ref _outputBuffer);
             if (returnValue == Enums.COMMS_STATUS.COMMS_SUCCESS)
@@ -376,11 +376,7 @@ namespace DalroNia.Models.Bluetooth
         /// </summary>
         public async Task<Enums.COMMS_STATUS> ReadCurrentCalCert(Enums.CERT_TYPE type = Enums.CERT_TYPE.CERT_CURRENT)
         {
-            Enums.COMMS_STATUS returnValue;
-
-            returnValue = await ReadCalibrationCert(type, CurrentCalCert);
-
-            return returnValue;
+            return await ReadCalibrationCert(type, CurrentCalCert);
         }
 
         /// <summary>
@@ -398,7 +394,7 @@ namespace DalroNia.Models.Bluetooth
 
                 // Calibration Page
                 Array.Clear(_outputBuffer, 1, 64);
-                _outputBuffer[1] = 12;
+                _outputBuffer[1] = (byte)Enums.COMMAND.CMD_READ_CAL_CERT;
                 _outputBuffer[2] = 0; //channel number, zero for now
                 // Byte 3 selects the certificate: 0 for the current one, 1 for any other
                 // certificate type.
@@ -424,7 +420,7 @@ namespace DalroNia.Models.Bluetooth
 
                         // A first byte of 255 or 0 means no instrument number is stored, so an
                         // empty string is used instead of decoding the field.
-                        if (CalCert1.InstrumentNumber[0] == (byte)255 || CalCert1.InstrumentNumber[0] == (byte)0)
+                        if (CalCert1.InstrumentNumber[0] == 255 || CalCert1.InstrumentNumber[0] == 0)
                         {
                             cert.InstrumentNumber = string.Empty;
                         }
@@ -436,7 +432,7 @@ namespace DalroNia.Models.Bluetooth
                         cert.SensorNumber = CalCert1.SensorNumber;
                         // The point count comes from the device and is stored as reported; the
                         // twelve reading slots below are filled regardless of it.
-                        cert.NumberOfPoints = (int)CalCert1.numberOfreadings;
+                        cert.NumberOfPoints = CalCert1.numberOfreadings;
 
                         cert.SensorLimitHigh = CalCert1.SensorLimitHigh;
                         cert.SensorLimitLow = CalCert1.SensorLimitLow;
@@ -454,8 +450,8 @@ namespace DalroNia.Models.Bluetooth
                         cert.DewpointReadings[1].Time = (new DateTime(1970, 1, 1)).AddSeconds(CalCert1.TimeDate2);
 
                         // Request part two
-                        _outputBuffer[1] = 35;
-                        _outputBuffer[2] = 12;
+                        _outputBuffer[1] = (byte)Enums.COMMAND.CMD_SEND_NEXT_PACKET;
+                        _outputBuffer[2] = (byte)Enums.COMMAND.CMD_READ_CAL_CERT;
                         returnValue = DeviceComms.WriteReportToDevice(ref _outputBuffer);
                         if (returnValue == Enums.COMMS_STATUS.COMMS_SUCCESS)
                         {
@@ -487,8 +483,8 @@ namespace DalroNia.Models.Bluetooth
                                 cert.DewpointReadings[6].Time = (new DateTime(1970, 1, 1)).AddSeconds(CalCert2.TimeDate7);
 
                                 // Request Part Three
-                                _outputBuffer[1] = 35;
-                                _outputBuffer[2] = 12;
+                                _outputBuffer[1] = (byte)Enums.COMMAND.CMD_SEND_NEXT_PACKET;
+                                _outputBuffer[2] = (byte)Enums.COMMAND.CMD_READ_CAL_CERT;
                                 returnValue = DeviceComms.WriteReportToDevice(ref _outputBuffer);
                                 if (returnValue == Enums.COMMS_STATUS.COMMS_SUCCESS)
                                 {
@@ -558,7 +554,7 @@ namespace DalroNia.Models.Bluetooth
 
             _diagnosticsService.WriteLine("SADPminiDevice::PollingRead() #" + _sequenceNumber.ToString());
             Array.Clear(_outputBuffer, 1, 64);
-            _outputBuffer[1] = 5;
+            _outputBuffer[1] = (byte)Enums.COMMAND.CMD_POLL_READ;
             _outputBuffer[2] = _sequenceNumber;
 
             returnValue = DeviceComms.WriteReportToDevice(ref _outputBuffer);
@@ -580,10 +576,10 @@ namespace DalroNia.Models.Bluetooth
                         StatusRegs.BluetoothErrors = (Enums.BTH_ERRORS)PollAnswer.BluetoothErrorFlags;
                         Readings.Sensor = PollAnswer.Sensor;
                         Readings.ADCvalue = PollAnswer.ADCvalue;
-                        Readings.SensorDPC = (float)PollAnswer.SensorDPC;
-                        Readings.SensorSub = (float)PollAnswer.SensorSub;
-                        Readings.SensorMain = (float)PollAnswer.SensorMain;
-                        Readings.VirtualPressure = (float)PollAnswer.VirtualPressure;
+                        Readings.SensorDPC = PollAnswer.SensorDPC;
+                        Readings.SensorSub = PollAnswer.SensorSub;
+                        Readings.SensorMain = PollAnswer.SensorMain;
+                        Readings.VirtualPressure = PollAnswer.VirtualPressure;
                         Readings.BatteryStatus = PollAnswer.BatteryStatus;
                         Readings.TimeDate = PollAnswer.DateTime;
                         Readings.MemoryPercentage = PollAnswer.MemoryPercentage;
@@ -636,7 +632,7 @@ namespace DalroNia.Models.Bluetooth
         {
             _diagnosticsService.WriteLine("SADPminiDevice::Exit()");
             Array.Clear(_outputBuffer, 1, 64);
-            _outputBuffer[1] = 29;
+            _outputBuffer[1] = (byte)Enums.COMMAND.CMD_RESET_EXIT;
 
             return DeviceComms.WriteReportToDevice(ref _outputBuffer);
         }

@@ -299,7 +299,7 @@ namespace DalroNia.ViewModels.Device
 
                     // The report list is read, extended and written back whole under one key. An
                     // absent list starts out empty.
-                    var reports = await _storageService.Load("ReportsKey", new List<Models.Report>());
+                    var reports = await _storageService.Load(Models.Report.ReportsKey, new List<Models.Report>());
 
                     reports.Add(new Models.Report
                     {
@@ -309,7 +309,7 @@ namespace DalroNia.ViewModels.Device
                         ReportType = Models.ReportType.DeviceDetails
                     });
 
-                    await _storageService.Save("ReportsKey", reports);
+                    await _storageService.Save(Models.Report.ReportsKey, reports);
 
                     success = true;
                 }
@@ -374,7 +374,7 @@ namespace DalroNia.ViewModels.Device
                     await DeviceDataReport.WriteDeviceDataAsync(stream, _reportData);
                 }
 
-                var reports = await _storageService.Load("ReportsKey", new List<Models.Report>());
+                var reports = await _storageService.Load(Models.Report.ReportsKey, new List<Models.Report>());
 
                 reports.Add(new Models.Report
                 {
@@ -384,7 +384,7 @@ namespace DalroNia.ViewModels.Device
                     ReportType = Models.ReportType.Data
                 });
 
-                await _storageService.Save("ReportsKey", reports);
+                await _storageService.Save(Models.Report.ReportsKey, reports);
 
                 success = true;
             }
@@ -537,7 +537,7 @@ namespace DalroNia.ViewModels.Device
 
             // All concentration forms are computed at once from the device value and unit. The
             // preferred unit then picks one of them.
-            var done = Calculations.GetConcentrationCalculations(value, _preferencesService.NaturalGas, bluetoothUnit, Convert.ToDouble(_settings.GasWeight));
+            var calculations = Calculations.GetConcentrationCalculations(value, _preferencesService.NaturalGas, bluetoothUnit, Convert.ToDouble(_settings.GasWeight));
 
             // Without an override, the display keeps the device unit.
             var preferenceUnit = _preferencesService.OverrideDeviceUnits ? _preferencesService.ConcentrationUnit : bluetoothUnit;
@@ -553,7 +553,7 @@ namespace DalroNia.ViewModels.Device
             switch (preferenceUnit)
             {
                 case "ppmv":
-                    gasValue = done.PpmVolume;
+                    gasValue = calculations.PpmVolume;
                     gasUnit = Collections.UnitCodeLookup["ppmv"];
                     gasTarget = "ppmv";
                     gasParam = string.Empty;
@@ -561,7 +561,7 @@ namespace DalroNia.ViewModels.Device
                     gasMax = 100000;
                     break;
                 case "ppmw":
-                    gasValue = done.PpmWeight;
+                    gasValue = calculations.PpmWeight;
                     gasUnit = Collections.UnitCodeLookup["ppmw"];
                     gasTarget = "ppmw";
                     gasParam = string.Format(AppResources.MolecularWeightLabel, _settings.GasWeight);
@@ -569,7 +569,7 @@ namespace DalroNia.ViewModels.Device
                     gasMax = 100000;
                     break;
                 case "mgm3":
-                    gasValue = done.AbsHumidity;
+                    gasValue = calculations.AbsHumidity;
                     gasUnit = Collections.UnitCodeLookup["mgm3"];
                     gasTarget = "mgm3";
                     gasParam = string.Empty;
@@ -577,7 +577,7 @@ namespace DalroNia.ViewModels.Device
                     gasMax = 10000;
                     break;
                 case "lbmmscf":
-                    gasValue = done.LbsPerMmscf;
+                    gasValue = calculations.LbsPerMmscf;
                     gasUnit = Collections.UnitCodeLookup["lbmmscf"];
                     gasTarget = "lbmmscf";
                     gasParam = _settings.GasType == Models.Bluetooth.Enums.GAS_TYPE.NATURAL_GAS ? AppResources.InNaturalGasLabel : AppResources.InIdealGasLabel;
@@ -589,7 +589,7 @@ namespace DalroNia.ViewModels.Device
             Reading1ViewModel.ReadingValue = gasValue;
             // The gauge shows the dew point at atmospheric pressure, while the number shows the
             // concentration. That is why the scale limits are on a log scale.
-            Reading1ViewModel.ScaleValue = done.DewPointAtAtmospheric;
+            Reading1ViewModel.ScaleValue = calculations.DewPointAtAtmospheric;
             Reading1ViewModel.ReadingUnit = gasUnit;
             Reading1ViewModel.Unit = gasTarget;
             Reading1ViewModel.ReadingParameter = gasParam;
@@ -614,10 +614,10 @@ namespace DalroNia.ViewModels.Device
             }
 
             var unit = (_preferencesService.OverrideDeviceUnits && _preferencesService.TemperatureUnit == "degc") || _settings.Units2 == Models.Bluetooth.Enums.UNIT_TYPE.CTD ? "degc" : "degf";
-            var delta = unit == "degc" ? AppResources.DegCDewpointLabel : AppResources.DegFDewpointLabel;
+            var unitLabel = unit == "degc" ? AppResources.DegCDewpointLabel : AppResources.DegFDewpointLabel;
 
             Reading2ViewModel.ReadingValue = value;
-            Reading2ViewModel.ReadingUnit = delta;
+            Reading2ViewModel.ReadingUnit = unitLabel;
             Reading2ViewModel.Unit = unit;
 
             if (_settings.SetAtmosPressure2 == Models.Bluetooth.Enums.BOOLEAN.TRUE)
@@ -662,7 +662,7 @@ namespace DalroNia.ViewModels.Device
 
             var preferenceUnit = _preferencesService.OverrideDeviceUnits ? _preferencesService.ConcentrationUnit : bluetoothUnit;
 
-            var done = Calculations.GetConcentrationCalculations(data.SensorSub, _preferencesService.NaturalGas, bluetoothUnit, Convert.ToDouble(_settings.GasWeight));
+            var calculations = Calculations.GetConcentrationCalculations(data.SensorSub, _preferencesService.NaturalGas, bluetoothUnit, Convert.ToDouble(_settings.GasWeight));
 
             var gasValue = 0.0;
             var gasUnit = string.Empty;
@@ -672,25 +672,25 @@ namespace DalroNia.ViewModels.Device
             switch (preferenceUnit)
             {
                 case "ppmv":
-                    gasValue = done.PpmVolume;
+                    gasValue = calculations.PpmVolume;
                     gasUnit = Collections.UnitCodeLookup["ppmv"];
                     gasTarget = "ppmv";
                     gasParam = string.Empty;
                     break;
                 case "ppmw":
-                    gasValue = done.PpmWeight;
+                    gasValue = calculations.PpmWeight;
                     gasUnit = Collections.UnitCodeLookup["ppmw"];
                     gasTarget = "ppmw";
                     gasParam = string.Format(AppResources.MolecularWeightLabel, _settings.GasWeight);
                     break;
                 case "mgm3":
-                    gasValue = done.AbsHumidity;
+                    gasValue = calculations.AbsHumidity;
                     gasUnit = Collections.UnitCodeLookup["mgm3"];
                     gasTarget = "mgm3";
                     gasParam = string.Empty;
                     break;
                 case "lbmmscf":
-                    gasValue = done.LbsPerMmscf;
+                    gasValue = calculations.LbsPerMmscf;
                     gasUnit = Collections.UnitCodeLookup["lbmmscf"];
                     gasTarget = "lbmmscf";
                     gasParam = _settings.GasType == Models.Bluetooth.Enums.GAS_TYPE.NATURAL_GAS ? AppResources.InNaturalGasLabel : AppResources.InIdealGasLabel;
