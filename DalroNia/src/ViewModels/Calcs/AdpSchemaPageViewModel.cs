@@ -81,7 +81,7 @@ namespace DalroNia.ViewModels.Calcs
                (RequestType)parameters["requestType"] == RequestType.Temperature)
             {
                 _temperatureUnit = (string)parameters["scale"];
-                _pressureDewpoint = (double?)(double)parameters["value"];
+                _pressureDewpoint = (double)parameters["value"];
                 Drawing.SetDewpoint(_temperatureUnit, _pressureDewpoint.Value);
                 _pressureDewpointEntered = true;
                 Calculate();
@@ -93,7 +93,7 @@ namespace DalroNia.ViewModels.Calcs
                (RequestType)parameters["requestType"] != RequestType.Pressure)
                 return;
             _pressureUnit = (string)parameters["scale"];
-            _pressure = (double?)(double)parameters["value"];
+            _pressure = (double)parameters["value"];
             Drawing.SetPressure(_pressureUnit, _pressure.Value);
             _pressureEntered = true;
             Calculate();
@@ -129,7 +129,7 @@ namespace DalroNia.ViewModels.Calcs
                 },
                 {
                     "temp",
-                    (object)_pressureDewpoint
+                    _pressureDewpoint
                 },
                 {
                     "scale",
@@ -153,7 +153,7 @@ namespace DalroNia.ViewModels.Calcs
                 },
                 {
                     "pressure",
-                    (object)_pressure
+                    _pressure
                 },
                 {
                     "scale",
@@ -193,8 +193,8 @@ namespace DalroNia.ViewModels.Calcs
         {
             _temperatureUnit = _preferencesService.TemperatureUnit;
             _pressureUnit = _preferencesService.PressureUnit;
-            _pressureDewpoint = new double?();
-            _pressure = new double?();
+            _pressureDewpoint = null;
+            _pressure = null;
             _pressureDewpointEntered = false;
             _pressureEntered = false;
             HelpText = AppResources.AdpSchemaInfo;

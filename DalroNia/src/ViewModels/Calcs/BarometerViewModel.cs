@@ -80,7 +80,7 @@ namespace DalroNia.ViewModels.Calcs
             }
             Barometer.ReadingChanged -= Barometer_ReadingChanged;
             AtmosphericPressureLabel = null;
-            AtmosphericPressure = new double?();
+            AtmosphericPressure = null;
         }
 
         private void Barometer_ReadingChanged(object sender, BarometerChangedEventArgs e)
@@ -94,7 +94,7 @@ namespace DalroNia.ViewModels.Calcs
             // the main thread.
             Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
             {
-                AtmosphericPressure = new double?(pascals);
+                AtmosphericPressure = pascals;
                 AtmosphericPressureLabel = Conversions.FormatValue(convertedPressure, pressureCode) + ' ' + Collections.UnitCodeLookup[pressureCode];
             });
         }
