@@ -210,15 +210,14 @@ namespace DalroNia.ViewModels.Calcs
                 return;
             // Looks up the selected gas in the molecular weight table; the lookup assumes the gas
             // preference is a key in that table.
-            var index = Collections.MolecularWeights[_preferencesService.Gas];
+            var molecularWeight = Collections.MolecularWeights[_preferencesService.Gas];
             var celsius = Conversions.ToCelsius(_pressureDewpoint.Value, _temperatureUnit);
             var pascals = Conversions.ToPascals(_pressure.Value, _pressureUnit);
-            var adpToAtm = Calculations.GetPressureDewPointFromAtmosphericValue(celsius, _preferencesService.NaturalGas, pascals, BarometerViewModel.AtmosphericPressure, index);
-            var dewPointAtAtmospheric1 = adpToAtm.DewPointAtAtmospheric;
+            var adpToAtm = Calculations.GetPressureDewPointFromAtmosphericValue(celsius, _preferencesService.NaturalGas, pascals, BarometerViewModel.AtmosphericPressure, molecularWeight);
             var fahrenheit = Conversions.CelsiusToFahrenheit(adpToAtm.DewPointAtAtmospheric);
             // The result is in Celsius and is converted only when the unit is not "degc", so any
             // other unit code is shown as Fahrenheit.
-            Drawing.SetAtmosphericDewpoint(adpToAtm.PpmVolume, _temperatureUnit == "degc" ? dewPointAtAtmospheric1 : fahrenheit, _temperatureUnit);
+            Drawing.SetAtmosphericDewpoint(adpToAtm.PpmVolume, _temperatureUnit == "degc" ? adpToAtm.DewPointAtAtmospheric : fahrenheit, _temperatureUnit);
             HelpText = AppResources.SchemaResetLabel;
         }
     }
