@@ -112,11 +112,11 @@ namespace DalroNia.Drawing
         {
             // AwayFromZero makes -40.05 show as -40.1, where the default banker's rounding would
             // give -40.0.
-            var thermometricLagReading = Math.Round(dewpointAtPressure, 1, MidpointRounding.AwayFromZero);
+            var roundedDewpoint = Math.Round(dewpointAtPressure, 1, MidpointRounding.AwayFromZero);
             // The same formatted string goes to both labels so they never disagree.
             var concentrationString = ppmVolume.FormatValue("ppmv");
 
-            _dpLabel.Text = $"{thermometricLagReading} {UnitCodeLookup[dewpointScale]} Td";
+            _dpLabel.Text = $"{roundedDewpoint} {UnitCodeLookup[dewpointScale]} Td";
             _concentrationLabel1.Text = $"{concentrationString} ppm(V)";
             _concentrationLabel2.Text = $"{concentrationString} ppm(V)";
             _concentrationLabel1.IsVisible = true;
