@@ -176,10 +176,10 @@ namespace DalroNia.Drawing
         private void CreateMainPipe()
         {
             var pipeColor = new SKColor(120, 148, 64);
-            var increment = 1.5f;
+            var radiusScale = 1.5f;
 
-            var tempCenterRadius = _pipeXRadius * increment;
-            var tempPipeMiddle = _pipeYRadius * increment;
+            var endRadiusX = _pipeXRadius * radiusScale;
+            var endRadiusY = _pipeYRadius * radiusScale;
 
             // x advances inside each call, so each segment starts where the one before ended;
             // argument order matters.
@@ -189,10 +189,10 @@ namespace DalroNia.Drawing
             CreateSolidRectangle(pipeColor, new SKRect(x, _centreY - _pipeYRadius, x += _gridSize, _centreY + _pipeYRadius));
             // The white oval is drawn first so the wider coupling seen end-on keeps a white ring
             // behind the pipe-coloured oval.
-            CreateSolidOval(SKColors.White, x, _centreY, tempCenterRadius, tempPipeMiddle);
-            CreateSolidOval(pipeColor, x, _centreY, tempCenterRadius, tempPipeMiddle);
-            CreateSolidRectangle(pipeColor, new SKRect(x, _centreY - tempPipeMiddle, x += _gridSize, _centreY + tempPipeMiddle));
-            CreateSolidOval(pipeColor, x, _centreY, tempCenterRadius, tempPipeMiddle);
+            CreateSolidOval(SKColors.White, x, _centreY, endRadiusX, endRadiusY);
+            CreateSolidOval(pipeColor, x, _centreY, endRadiusX, endRadiusY);
+            CreateSolidRectangle(pipeColor, new SKRect(x, _centreY - endRadiusY, x += _gridSize, _centreY + endRadiusY));
+            CreateSolidOval(pipeColor, x, _centreY, endRadiusX, endRadiusY);
             CreateSolidOval(pipeColor, x, _centreY, _pipeXRadius, _pipeYRadius);
             CreateSolidRectangle(pipeColor, new SKRect(x, _centreY - _pipeYRadius, x += _gridSize * 6, _centreY + _pipeYRadius));
             // The text sits at 5.5 cells, over the long 6-cell run, and is nudged down a quarter
@@ -209,9 +209,9 @@ namespace DalroNia.Drawing
                 };
                 canvas.DrawText("PROCESS LINE", new SKPoint(_gridSize * 5.5f, _centreY + _gridSize / 4f), paint);
             }, 1);
-            CreateSolidOval(pipeColor, x, _centreY, tempCenterRadius, tempPipeMiddle);
-            CreateSolidRectangle(pipeColor, new SKRect(x, _centreY - tempPipeMiddle, x += _gridSize, _centreY + tempPipeMiddle));
-            CreateSolidOval(pipeColor, x, _centreY, tempCenterRadius, tempPipeMiddle);
+            CreateSolidOval(pipeColor, x, _centreY, endRadiusX, endRadiusY);
+            CreateSolidRectangle(pipeColor, new SKRect(x, _centreY - endRadiusY, x += _gridSize, _centreY + endRadiusY));
+            CreateSolidOval(pipeColor, x, _centreY, endRadiusX, endRadiusY);
             CreateSolidOval(pipeColor, x, _centreY, _pipeXRadius, _pipeYRadius);
             CreateSolidRectangle(pipeColor, new SKRect(x, _centreY - _pipeYRadius, x += _gridSize, _centreY + _pipeYRadius));
             CreateSolidOval(pipeColor, x, _centreY, _pipeXRadius, _pipeYRadius);
