@@ -119,7 +119,7 @@ namespace DalroNia.Models {
         /// concentrations. Throws on out-of-range temperature, pressure or molecular weight. A null
         /// barometerPressure falls back to AtmosphericPressure.
         /// </summary>
-        public static DewpointValues GetPressureDewPointFromAtmosphericValue(double temperature, bool naturalGas, double pressure = 101325, double? barometerPressure = 101325, double molecularWeight = 29) {
+        public static DewpointValues GetPressureDewPointFromAtmosphericValue(double temperature, bool naturalGas, double pressure = AtmosphericPressure, double? barometerPressure = AtmosphericPressure, double molecularWeight = AirMolecularWeight) {
             if (!DewPointAtmospheric_TemperatureInRange(temperature)) {
                 throw new Exception("Temperature must be between -112 and 20 degrees Celsius");
             }
@@ -265,7 +265,7 @@ namespace DalroNia.Models {
         /// reverse of GetPressureDewPointFromAtmosphericValue. The ratio at the scaling step is
         /// inverted accordingly.
         /// </summary>
-        public static DewpointValues GetAtmosphericDewPointFromLinePressure(double temperature, bool naturalGas, double pressure = 101325, double? barometerPressure = 101325, double molecularWeight = 29) {
+        public static DewpointValues GetAtmosphericDewPointFromLinePressure(double temperature, bool naturalGas, double pressure = AtmosphericPressure, double? barometerPressure = AtmosphericPressure, double molecularWeight = AirMolecularWeight) {
 
             if (!DewPointAtLine_TemperatureInRange(temperature)) {
                 throw new Exception("Temperature must be between -200 and 200 degrees Celsius");
@@ -318,7 +318,7 @@ namespace DalroNia.Models {
         /// Converts one value in unitCode to vapour pressure in Pa, then derives every other unit
         /// from that pressure. For a unitCode not listed in the switch, vapourPressure stays 0.
         /// </summary>
-        public static DewpointValues GetConcentrationCalculations(double value, bool naturalGas, string unitCode, double molecularWeight = AirMolecularWeight, double? barometerPressure = 101325, double ambientTemperature = AmbientTemperature) {
+        public static DewpointValues GetConcentrationCalculations(double value, bool naturalGas, string unitCode, double molecularWeight = AirMolecularWeight, double? barometerPressure = AtmosphericPressure, double ambientTemperature = AmbientTemperature) {
             if (!DewPointAtmospheric_MolecularWeightInRange(molecularWeight)) {
                 throw new Exception("Molecular weight must be between 0 and 300");
             }
