@@ -188,15 +188,15 @@ namespace DalroNia.Models
             } },
             {"barg", (barg) =>
             {
-                return barg * 100000 + 101325;
+                return barg * 100000 + Calculations.AtmosphericPressure;
             } },
             {"psia", (psia) =>
             {
-                return psia / 14.7 * 101325;
+                return psia / 14.7 * Calculations.AtmosphericPressure;
             } },
             {"psig", (psig) =>
             {
-                return (psig + 14.7) / 14.7 * 101325;
+                return (psig + 14.7) / 14.7 * Calculations.AtmosphericPressure;
             } },
             {"kpa", (kpa) =>
             {
@@ -220,15 +220,15 @@ namespace DalroNia.Models
             } },
             {"barg", (barg) =>
             {
-                return (barg - 101325) / 100000;
+                return (barg - Calculations.AtmosphericPressure) / 100000;
             } },
             {"psia", (psia) =>
             {
-                return psia / 101325 * 14.7;
+                return psia / Calculations.AtmosphericPressure * 14.7;
             } },
             {"psig", (psig) =>
             {
-                return (psig * 14.7 / 101325) - 14.7;
+                return (psig * 14.7 / Calculations.AtmosphericPressure) - 14.7;
             } },
             {"kpa", (kpa) =>
             {
