@@ -1,4 +1,5 @@
 using System;
+using DalroNia.Models;
 using Xamarin.Essentials;
 
 namespace DalroNia.Services
@@ -93,7 +94,7 @@ namespace DalroNia.Services
         public double AmbientTemperature
         {
             // Defaults to 21.0; the unit is not set here.
-            get => Preferences.Get(nameof(AmbientTemperature), 21.0);
+            get => Preferences.Get(nameof(AmbientTemperature), Calculations.AmbientTemperature);
             set => Preferences.Set(nameof(AmbientTemperature), value);
         }
 
