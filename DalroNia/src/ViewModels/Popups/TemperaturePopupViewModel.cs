@@ -140,35 +140,35 @@ namespace DalroNia.ViewModels.Popups
             // 200 °C.
             if (_dewpointType == DewpointType.Atmospheric)
             {
-                if (celsius < -120)
+                if (celsius < Calculations.DewPointAtmospheric_MinTemperature)
                 {
                     IsInvalid = true;
                     // Ceiling and floor keep the clamped limit inside the range after conversion;
                     // for degf, 20 °C gives 68 °F.
-                    Temperature = Math.Ceiling(Conversions.FromCelsius(-120, SelectedTemperatureUnit.Id));
+                    Temperature = Math.Ceiling(Conversions.FromCelsius(Calculations.DewPointAtmospheric_MinTemperature, SelectedTemperatureUnit.Id));
                     return false;
                 }
 
-                if (celsius > 20)
+                if (celsius > Calculations.DewPointAtmospheric_MaxTemperature)
                 {
                     IsInvalid = true;
-                    Temperature = Math.Floor(Conversions.FromCelsius(20, SelectedTemperatureUnit.Id));
+                    Temperature = Math.Floor(Conversions.FromCelsius(Calculations.DewPointAtmospheric_MaxTemperature, SelectedTemperatureUnit.Id));
                     return false;
                 }
             }
             else
             {
-                if (celsius < -200)
+                if (celsius < Calculations.DewPointAtLine_MinTemperature)
                 {
                     IsInvalid = true;
-                    Temperature = Math.Ceiling(Conversions.FromCelsius(-200, SelectedTemperatureUnit.Id));
+                    Temperature = Math.Ceiling(Conversions.FromCelsius(Calculations.DewPointAtLine_MinTemperature, SelectedTemperatureUnit.Id));
                     return false;
                 }
 
-                if (celsius > 200)
+                if (celsius > Calculations.DewPointAtLine_MaxTemperature)
                 {
                     IsInvalid = true;
-                    Temperature = Math.Floor(Conversions.FromCelsius(200, SelectedTemperatureUnit.Id));
+                    Temperature = Math.Floor(Conversions.FromCelsius(Calculations.DewPointAtLine_MaxTemperature, SelectedTemperatureUnit.Id));
                     return false;
                 }
             }
