@@ -137,19 +137,19 @@ namespace DalroNia.ViewModels.Popups
             // Limits are checked in pascals, 0.1 to 4.0E+7, whatever unit is shown.
             var pascals = Conversions.ToPascals(Pressure.Value, SelectedPressureUnit.Id);
 
-            if (pascals < 0.1)
+            if (pascals < Calculations.DewPointAtmospheric_MinPressure)
             {
                 IsInvalid = true;
                 // Ceiling keeps the clamped minimum at or above 0.1 Pa after conversion, floor
                 // keeps the maximum at or below 4.0E+7 Pa.
-                Pressure = Math.Ceiling(Conversions.FromPascals(0.1, SelectedPressureUnit.Id));
+                Pressure = Math.Ceiling(Conversions.FromPascals(Calculations.DewPointAtmospheric_MinPressure, SelectedPressureUnit.Id));
                 return false;
             }
 
-            if (pascals > 4.0E+7)
+            if (pascals > Calculations.DewPointAtmospheric_MaxPressure)
             {
                 IsInvalid = true;
-                Pressure = Math.Floor(Conversions.FromPascals(4.0E+7, SelectedPressureUnit.Id));
+                Pressure = Math.Floor(Conversions.FromPascals(Calculations.DewPointAtmospheric_MaxPressure, SelectedPressureUnit.Id));
                 return false;
             }
 
