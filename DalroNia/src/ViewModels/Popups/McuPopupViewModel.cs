@@ -142,21 +142,21 @@ namespace DalroNia.ViewModels.Popups
                 // Both temperature units are checked on the Celsius scale, -120 to 20.
                 var celsius = _units == "degc" ? Value.Value : Conversions.FahrenheitToCelsius(Value.Value);
 
-                if(celsius < -120.0)
+                if(celsius < Calculations.DewPointAtmospheric_MinTemperature)
                 {
                     IsInvalid = true;
                     // Ceiling keeps the clamped value inside the range after conversion; for degf,
                     // -120 °C is -184 °F.
-                    Value = Math.Ceiling(Conversions.FromCelsius(-120.0, _units));
+                    Value = Math.Ceiling(Conversions.FromCelsius(Calculations.DewPointAtmospheric_MinTemperature, _units));
                     return false;
                 }
 
-                if (celsius > 20.0)
+                if (celsius > Calculations.DewPointAtmospheric_MaxTemperature)
                 {
                     IsInvalid = true;
                     // Floor rounds the upper limit down, so 20 °C becomes 68 °F and stays valid on
                     // the next accept.
-                    Value = Math.Floor(Conversions.FromCelsius(20.0, _units));
+                    Value = Math.Floor(Conversions.FromCelsius(Calculations.DewPointAtmospheric_MaxTemperature, _units));
                     return false;
                 }
             }
@@ -165,68 +165,68 @@ namespace DalroNia.ViewModels.Popups
             // accept.
             if(_units is "ppmv")
             {
-                if (Value < 0.0001)
+                if (Value < Calculations.MinPpmV)
                 {
                     IsInvalid = true;
-                    Value = 0.0001;
+                    Value = Calculations.MinPpmV;
                     return false;
                 }
 
-                if (Value > 23021.0)
+                if (Value > Calculations.MaxPpmV)
                 {
                     IsInvalid = true;
-                    Value = 23021.0;
+                    Value = Calculations.MaxPpmV;
                     return false;
                 }
             }
 
             if (_units is "pa")
             {
-                if (Value < 8.360e-25)
+                if (Value < Calculations.MinSvpPa)
                 {
                     IsInvalid = true;
-                    Value = 8.360e-25;
+                    Value = Calculations.MinSvpPa;
                     return false;
                 }
 
-                if (Value > 1737800.0)
+                if (Value > Calculations.MaxSvpPa)
                 {
                     IsInvalid = true;
-                    Value = 1737800.0;
+                    Value = Calculations.MaxSvpPa;
                     return false;
                 }
             }
 
             if (_units is "lbmmscf")
             {
-                if (Value < 0.0001)
+                if (Value < Calculations.MinLbMmscf)
                 {
                     IsInvalid = true;
-                    Value = 0.0001;
+                    Value = Calculations.MinLbMmscf;
                     return false;
                 }
 
-                if (Value > 1093.1)
+                if (Value > Calculations.MaxLbMmscf)
                 {
                     IsInvalid = true;
-                    Value = 1093.1;
+                    Value = Calculations.MaxLbMmscf;
                     return false;
                 }
             }
 
             if (_units is "mgm3")
             {
-                if (Value < 0.0001)
+                if (Value < Calculations.MinMgM3)
                 {
                     IsInvalid = true;
-                    Value = 0.0001;
+                    Value = Calculations.MinMgM3;
                     return false;
                 }
 
-                if (Value > 17511.0)
+                if (Value > Calculations.MaxMgM3)
                 {
                     IsInvalid = true;
-                    Value = 17511.0;
+                    Value = Calculations.MaxMgM3;
                     return false;
                 }
             }
@@ -267,17 +267,17 @@ namespace DalroNia.ViewModels.Popups
 
             if (_units is "lbslb")
             {
-                if (Value < 0.001)
+                if (Value < Calculations.MinLbsLb)
                 {
                     IsInvalid = true;
-                    Value = 0.001;
+                    Value = Calculations.MinLbsLb;
                     return false;
                 }
 
-                if (Value > 1000)
+                if (Value > Calculations.MaxLbsLb)
                 {
                     IsInvalid = true;
-                    Value = 1000;
+                    Value = Calculations.MaxLbsLb;
                     return false;
                 }
             }
