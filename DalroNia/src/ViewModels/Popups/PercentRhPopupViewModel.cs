@@ -119,17 +119,17 @@ namespace DalroNia.ViewModels.Popups
             // Any preference other than degc is treated as Fahrenheit here.
             var celsius = units == "degc" ? Value.Value : Conversions.FahrenheitToCelsius(Value.Value);
 
-            if (celsius < -100.0)
+            if (celsius < Calculations.Atmospheric_MinTemperature)
             {
                 IsInvalid = true;
                 // Ceiling and floor keep the clamped limit inside -100 to 100 °C once converted
                 // back to the display unit.
-                Value = Math.Ceiling(Conversions.FromCelsius(-100.0, units));
+                Value = Math.Ceiling(Conversions.FromCelsius(Calculations.Atmospheric_MinTemperature, units));
             }
-            else if (celsius > 100.0)
+            else if (celsius > Calculations.Atmospheric_MaxTemperature)
             {
                 IsInvalid = true;
-                Value = Math.Floor(Conversions.FromCelsius(100.0, units));
+                Value = Math.Floor(Conversions.FromCelsius(Calculations.Atmospheric_MaxTemperature, units));
             }
             else
             {
