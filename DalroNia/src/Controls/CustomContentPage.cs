@@ -25,8 +25,7 @@
         {
             var page = (CustomContentPage)bindable;
 
-            var v = (bool)newValue;
-            page.ShowDeviceIcon(v);
+            page.ShowDeviceIcon((bool)newValue);
         }
 
 
