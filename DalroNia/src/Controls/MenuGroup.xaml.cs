@@ -319,7 +319,7 @@ namespace DalroNia.Controls
         public static readonly BindableProperty SelectedContentProperty = BindableProperty.Create("SelectedContent", typeof(Object), typeof(Grid), default(Object), propertyChanged: OnSelectedContentChanged, defaultBindingMode: BindingMode.OneWay);
         public Object SelectedContent
         {
-            get { return (Object)GetValue(SelectedContentProperty); }
+            get { return GetValue(SelectedContentProperty); }
             set { SetValue(SelectedContentProperty, value); }
         }
 
