@@ -138,9 +138,9 @@ namespace DalroNia.Controls
 
             // This counts the presenter's children and is non-zero once SelectedContent has been
             // set.
-            int hasContent = view.OpenContentPresenter.Children.Count;
+            int contentCount = view.OpenContentPresenter.Children.Count;
 
-            if (hasContent > 0)
+            if (contentCount > 0)
             {
                 view.OpenContentPresenter.IsVisible = isOpen;
                 // Both arrows turn, so the angle stays right after switching between the normal
