@@ -332,10 +332,10 @@ namespace DalroNia.Controls
             // location, we need to take the difference between endValues, and take the difference of that from the
             // offset - thus always being 0 - count.
             var convertToPixels = bounds.Width / (upperBound - lowerBound);
-            var onePixel = (float)convertToPixels;
+            var onePixel = convertToPixels;
             // Subtracting lowerBound in pixels makes lowerBound map to x = 0 even when the scale
             // does not start at zero.
-            var pixelOffset = (float)convertToPixels * lowerBound;
+            var pixelOffset = convertToPixels * lowerBound;
             float rangeX = (float)RangeMin * onePixel - pixelOffset;
             float rangeWidth = (float)RangeMax * onePixel - pixelOffset;
             // Draw our range indicator. We take it away from the mid point by the gauges height to ensure it sits above the value.
