@@ -44,12 +44,12 @@ namespace DalroNia.Controls
 
             // One cycle fades opacity 0.1 to 1 over the first half, then back to 0.1, so each 2000
             // ms cycle is 1000 ms up and 1000 ms down.
-            Animation animation1 = new Animation((e) => blinker.Opacity = e, 0.1, 1, Easing.CubicInOut);
-            Animation animation2 = new Animation((e) => blinker.Opacity = e, 1, 0.1, Easing.CubicInOut);
+            Animation fadeIn = new Animation((e) => blinker.Opacity = e, 0.1, 1, Easing.CubicInOut);
+            Animation fadeOut = new Animation((e) => blinker.Opacity = e, 1, 0.1, Easing.CubicInOut);
 
             _blinkAnimation = new Animation();
-            _blinkAnimation.Add(0, 0.5, animation1);
-            _blinkAnimation.Add(0.5, 1, animation2);
+            _blinkAnimation.Add(0, 0.5, fadeIn);
+            _blinkAnimation.Add(0.5, 1, fadeOut);
         }
 
         private void StartAnimation()
