@@ -83,11 +83,11 @@ namespace DalroNia.ViewModels.Demo
             {
                 // Values alternate 10, 20, 10, ... starting at index 0, so a count of 50 gives 25
                 // of each.
-                int index = i % 2 == 0 ? 10 : 20;
+                int value = i % 2 == 0 ? 10 : 20;
                 // Timestamps start one second after now and step by one second, so keys are
                 // strictly increasing.
                 dateTime = dateTime.AddSeconds(1);
-                GraphData.Add(new System.Collections.Generic.KeyValuePair<DateTime, double>(dateTime, index));
+                GraphData.Add(new System.Collections.Generic.KeyValuePair<DateTime, double>(dateTime, value));
             }
         }
     }
