@@ -197,7 +197,7 @@ namespace DalroNia.ViewModels.Calcs
         {
             var fDewpoint = values == null ? (double?)null : Conversions.CelsiusToFahrenheit(values.DewPointAtAtmospheric);
             // The ambient is kept in °C and shown in the preferred unit.
-            var ambA = (_ambientTemperature == null ? null : Conversions.FormatValue(Conversions.FromCelsius(_ambientTemperature ?? 0, _preferencesService.TemperatureUnit), "degc")) ?? "?";
+            var ambientText = (_ambientTemperature == null ? null : Conversions.FormatValue(Conversions.FromCelsius(_ambientTemperature ?? 0, _preferencesService.TemperatureUnit), "degc")) ?? "?";
             var ambientUnits = Collections.UnitCodeLookup[_preferencesService.TemperatureUnit];
 
             var resultDegC = ((values == null ? null : Conversions.FormatValue(values.DewPointAtAtmospheric, "degc")) ?? "?") + " °C Dewpoint";
@@ -207,7 +207,7 @@ namespace DalroNia.ViewModels.Calcs
             var resultLbmmscf = ((values == null ? null : Conversions.FormatValue(values.LbsPerMmscf, "lbmmscf")) ?? "?") + " lb/MMSCF";
             var resultAbsHumidity = ((values == null ? null : Conversions.FormatValue(values.AbsHumidity, "mgm3")) ?? "?") + " mg/m³";
             var resultPpbV = ((values == null ? null : Conversions.FormatValue(values.PpbVolume, "ppbv")) ?? "?") + " ppb (V)";
-            var resultPercentRh = ((values == null ? null : Conversions.FormatValue(values.PercentRh, "%rh")) ?? "?") + " % RH @ " + ambA + " " + ambientUnits;
+            var resultPercentRh = ((values == null ? null : Conversions.FormatValue(values.PercentRh, "%rh")) ?? "?") + " % RH @ " + ambientText + " " + ambientUnits;
             var resultPpmW = ((values == null ? null : Conversions.FormatValue(values.PpmWeight, "ppmw")) ?? "?") + " ppm (W) in " + (_gasName ?? "?");
             var resultGrainsLb = ((values == null ? null : Conversions.FormatValue(values.GrainsLb, "grainslb")) ?? "?") + " Grains/lb";
             var resultLbsLb = ((values == null ? null : Conversions.FormatValue(values.LbsLb, "lbslb")) ?? "?") + " lbs/lb";
