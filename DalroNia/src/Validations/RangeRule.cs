@@ -21,10 +21,10 @@ namespace DalroNia.Validations
         {
             // Conversion uses the type converter for V; input it cannot convert throws rather than
             // failing the check.
-            var byT = (V)TypeDescriptor.GetConverter(typeof(V)).ConvertFrom(null, CultureInfo.InvariantCulture, t);
+            var converted = (V)TypeDescriptor.GetConverter(typeof(V)).ConvertFrom(null, CultureInfo.InvariantCulture, t);
 
             // now do a series of comparisons
-            return (byT.CompareTo(MinValue) >= 0) && (byT.CompareTo(MaxValue) <= 0);
+            return (converted.CompareTo(MinValue) >= 0) && (converted.CompareTo(MaxValue) <= 0);
         }
     }
 }
