@@ -71,9 +71,7 @@ namespace DalroNia.Services
                 Func<HttpRequestMessage> requestFunc = () =>
                         new HttpRequestMessage(HttpMethod.Get, $"{GlobalSettings.Instance.DefaultEndpoint}/api/{action}");
 
-                WebServiceResponse<T> response = await HandleRequest<T>(requestFunc, false);
-
-                return response;
+                return await HandleRequest<T>(requestFunc, false);
         }
 
         /// <summary>
@@ -92,9 +90,7 @@ namespace DalroNia.Services
                         new HttpRequestMessage(HttpMethod.Post, $"{GlobalSettings.Instance.DefaultEndpoint}/api/{action}")
                         { Content = new StringContent(json, Encoding.UTF8, "application/json") };
 
-                WebServiceResponse<T> response = await HandleRequest<T>(requestFunc, false);
-
-                return response;
+                return await HandleRequest<T>(requestFunc, false);
         }
 
         protected async Task<WebServiceResponse<T>> PostXml<T>(string action, string xml)
@@ -103,9 +99,7 @@ namespace DalroNia.Services
                 new HttpRequestMessage(HttpMethod.Post, $"{GlobalSettings.Instance.DefaultEndpoint}/api/{action}")
                 { Content = new StringContent(xml, Encoding.UTF8, "application/xml") };
 
-            WebServiceResponse<T> response = await HandleRequest<T>(requestFunc, false);
-
-            return response;
+            return await HandleRequest<T>(requestFunc, false);
         }
 
         protected async Task<WebServiceResponse<T>> Post<T>(string action, IEnumerable<KeyValuePair<string, string>> formData)
@@ -114,9 +108,7 @@ namespace DalroNia.Services
                         new HttpRequestMessage(HttpMethod.Post, $"{GlobalSettings.Instance.DefaultEndpoint}/api/{action}")
                         { Content = new FormUrlEncodedContent(formData) };
 
-                WebServiceResponse<T> response = await HandleRequest<T>(requestFunc, false);
-
-                return response;
+                return await HandleRequest<T>(requestFunc, false);
         }
 
         protected async Task<WebServiceResponse<TokenReponse>> LoginAsync(string userName, string password)
@@ -132,9 +124,7 @@ namespace DalroNia.Services
                     new HttpRequestMessage(HttpMethod.Post, $"{GlobalSettings.Instance.DefaultEndpoint}/Token")
                     { Content = new FormUrlEncodedContent(formData) };
 
-            WebServiceResponse<TokenReponse> response = await HandleRequest<TokenReponse>(requestFunc, false);
-
-            return response;
+            return await HandleRequest<TokenReponse>(requestFunc, false);
         }
 
         protected async Task<WebServiceResponse<TokenReponse>> LoginExternalAsync(string provider, string token)
@@ -149,9 +139,7 @@ namespace DalroNia.Services
                     new HttpRequestMessage(HttpMethod.Post, $"{GlobalSettings.Instance.DefaultEndpoint}/Token")
                     { Content = new FormUrlEncodedContent(formData) };
 
-            WebServiceResponse<TokenReponse> response = await HandleRequest<TokenReponse>(requestFunc, false);
-
-            return response;
+            return await HandleRequest<TokenReponse>(requestFunc, false);
         }
         /// <summary>
         /// Sends with noResponse set, so the body of a success reply is not read and Data stays
@@ -166,9 +154,7 @@ namespace DalroNia.Services
                         new HttpRequestMessage(HttpMethod.Post, $"{GlobalSettings.Instance.DefaultEndpoint}/api/{action}")
                         { Content = new StringContent(json, Encoding.UTF8, "application/json") };
 
-                WebServiceResponse<bool?> response = await HandleRequest<bool?>(requestFunc, true);
-
-                return response;
+                return await HandleRequest<bool?>(requestFunc, true);
         }
 
         protected async Task<WebServiceResponse<bool?>> Delete<TD>(string action, TD data)
@@ -180,9 +166,7 @@ namespace DalroNia.Services
                     new HttpRequestMessage(HttpMethod.Delete, $"{GlobalSettings.Instance.DefaultEndpoint}/api/{action}")
                     { Content = new StringContent(json, Encoding.UTF8, "application/json") };
 
-            WebServiceResponse<bool?> response = await HandleRequest<bool?>(requestFunc, true);
-
-            return response;
+            return await HandleRequest<bool?>(requestFunc, true);
         }
 
 
