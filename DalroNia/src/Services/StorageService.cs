@@ -79,9 +79,7 @@ namespace DalroNia.Services
                         using (var str = new StreamReader(fs, Encoding.UTF8))
                         {
                             var json = await str.ReadToEndAsync();
-                            var result = JsonConvert.DeserializeObject<T>(json);
-
-                            return result;
+                            return JsonConvert.DeserializeObject<T>(json);
                         }
                     }
                 }
@@ -105,8 +103,7 @@ namespace DalroNia.Services
                 if (!File.Exists(filePath))
                     return null;
 
-                var fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
-                return fs;
+                return new FileStream(filePath, FileMode.Open, FileAccess.Read);
             }
             catch (Exception ex)
             {
@@ -122,8 +119,7 @@ namespace DalroNia.Services
         {
             try
             {
-                var filePath = GetInternalPath(fileName);
-                return filePath;
+                return GetInternalPath(fileName);
             }
             catch (Exception ex)
             {
