@@ -136,8 +136,8 @@ namespace DalroNia.Drawing
         {
             // Call order sets the draw order among drawables that share a ZIndex.
             CreateMainPipe();
-            CreateTopPressureGague();
-            CreateTopTempGague();
+            CreateTopPressureGauge();
+            CreateTopTempGauge();
             CreateBottomValve();
 
             _initialised = true;
@@ -194,7 +194,7 @@ namespace DalroNia.Drawing
             CreateSolidOval(pipeColor, mainPipeStart, _centreY, _pipeXRadius, _pipeYRadius);
         }
 
-        private void CreateTopPressureGague()
+        private void CreateTopPressureGauge()
         {
             // pressure section        
             float topTop = _centreY - (_pipeYRadius + _gridSize * 1.75f);
@@ -242,7 +242,7 @@ namespace DalroNia.Drawing
             });
         }
 
-        private void CreateTopTempGague()
+        private void CreateTopTempGauge()
         {
             // Dewpoint section
             var rightX = _gridSize * 11.5f;
@@ -260,7 +260,7 @@ namespace DalroNia.Drawing
             // appears joined to the connecting pipe.
             _concentrationBg1 = new SolidRectangle(this)
             {
-                BackroundColor = SKColor.Parse("#D8E4E0"),
+                BackgroundColor = SKColor.Parse("#D8E4E0"),
                 LayoutBounds = new SKRect(_gridSize * 7.5f, _centreY - _gridSize * 3.25f, rightX, _centreY - _gridSize * 2.25f), 
                 IsVisible = false,
             };
@@ -277,7 +277,7 @@ namespace DalroNia.Drawing
                 LayoutBounds = new SKRect(_gridSize * 7.5f, _centreY - _gridSize * 4, rightX, _centreY - _gridSize * 2.5f),
                 Text = "--- " + Collections.UnitCodeLookup[DefaultTemperatureUnit] + " Td",
                 TextSize = _textSize,
-                BackroundColor = SKColor.Parse("#bcc4b9"),
+                BackgroundColor = SKColor.Parse("#bcc4b9"),
                 ZIndex = 3
             };
 
@@ -372,7 +372,7 @@ namespace DalroNia.Drawing
 
             _concentrationBg2 = new SolidRectangle(this)
             {
-                BackroundColor = SKColor.Parse("#D8E4E0"),
+                BackgroundColor = SKColor.Parse("#D8E4E0"),
                 LayoutBounds = new SKRect(_gridSize * 6.5f, valveCenterY + _gridSize * 1.75f, _gridSize * 11f, valveCenterY + _gridSize * 2.75f), // bottom of pipe to bottom end of visible label
                 IsVisible = false
             };

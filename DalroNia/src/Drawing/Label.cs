@@ -66,7 +66,7 @@ namespace DalroNia.Drawing
             }
         }
 
-        public SKColor BackroundColor
+        public SKColor BackgroundColor
         {
             get => _backgroundColor;
             set
@@ -117,7 +117,7 @@ namespace DalroNia.Drawing
             _backgroundPaint = new SKPaint
             {
                 Style = SKPaintStyle.Fill,
-                Color = BackroundColor
+                Color = BackgroundColor
             };
         }
 

@@ -165,8 +165,8 @@ namespace DalroNia.Drawing
             // Order sets the paint order for drawables of equal z-index, so later parts overlap
             // earlier ones.
             CreateMainPipe();
-            CreateTopPressureGague();
-            CreateTopTempGague();
+            CreateTopPressureGauge();
+            CreateTopTempGauge();
             CreateBottomValve();
 
             // Set last so Reset only touches controls that exist.
@@ -217,7 +217,7 @@ namespace DalroNia.Drawing
             CreateSolidOval(pipeColor, x, _centreY, _pipeXRadius, _pipeYRadius);
         }
 
-        private void CreateTopPressureGague()
+        private void CreateTopPressureGauge()
         {
             // Button centre is 1.75 cells above the pipe top.
             var rectTop = _centreY - (_pipeYRadius + (_gridSize * 1.75f));
@@ -255,7 +255,7 @@ namespace DalroNia.Drawing
             OnRequestValue(new RequestValueArgs {Id = _pressureButton.Id, RequestType = RequestType.Pressure});
         }
 
-        private void CreateTopTempGague()
+        private void CreateTopTempGauge()
         {
             CreatePipeFlange(_gridSize, new SKPoint(_gridSize * 7f, _centreY - _pipeYRadius - (_gridSize * 0.125f)));
             CreatePipe(new SKPoint(_gridSize * 7f, _centreY - _pipeYRadius), new SKPoint(_gridSize * 7f, _centreY - (_gridSize * 3.25f)), _gridSize / 8);
@@ -263,7 +263,7 @@ namespace DalroNia.Drawing
             // Background strip behind the upper concentration label, hidden until a result is set.
             _concentrationBg2 = new SolidRectangle(this)
             {
-                BackroundColor = SKColor.Parse("#D8E4E0"),
+                BackgroundColor = SKColor.Parse("#D8E4E0"),
                 LayoutBounds = new SKRect(_gridSize * 7.5f, _centreY - (_gridSize * 3.25f), _gridSize * 11.5f, _centreY - 2.25f * _gridSize),
                 IsVisible = false
             };
@@ -353,7 +353,7 @@ namespace DalroNia.Drawing
 
             _concentrationBg1 = new SolidRectangle(this)
             {
-                BackroundColor = SKColor.Parse("#D8E4E0"),
+                BackgroundColor = SKColor.Parse("#D8E4E0"),
                 LayoutBounds = new SKRect(_gridSize * 6.5f, rectTop + (_gridSize * 1.75f), _gridSize * 11f, rectTop + (_gridSize * 2.75f)),
                 IsVisible = false
             };
@@ -367,7 +367,7 @@ namespace DalroNia.Drawing
                 LayoutBounds = new SKRect(_gridSize * 6.5f, rectTop + (_gridSize * 1f), _gridSize * 11f, rectTop + (_gridSize * 2.5f)),
                 Text = $"--- {UnitCodeLookup[DefaultTemperatureUnit]} Td",
                 TextSize = _textSize,
-                BackroundColor = SKColor.Parse("#bcc4b9"),
+                BackgroundColor = SKColor.Parse("#bcc4b9"),
                 ZIndex = 3
             };
             AddDrawable(_dpLabel);

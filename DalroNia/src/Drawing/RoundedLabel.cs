@@ -69,7 +69,7 @@ namespace DalroNia.Drawing
             }
         }
 
-        public SKColor BackroundColor
+        public SKColor BackgroundColor
         {
             get => _backgroundColor;
             set
@@ -105,7 +105,7 @@ namespace DalroNia.Drawing
         private void CreateBackgroundPaint()
         {
             _backgroundPaint?.Dispose();
-            _backgroundPaint = new SKPaint() {Style = SKPaintStyle.Fill, Color = BackroundColor};
+            _backgroundPaint = new SKPaint() {Style = SKPaintStyle.Fill, Color = BackgroundColor};
         }
 
         private void CreateTextPaint()

@@ -15,7 +15,7 @@ namespace DalroNia.Drawing
             CreateBackgroundPaint();
         }
 
-        public SKColor BackroundColor
+        public SKColor BackgroundColor
         {
             get => _backgroundColor;
             set
@@ -35,7 +35,7 @@ namespace DalroNia.Drawing
         private void CreateBackgroundPaint()
         {
             _backgroundPaint?.Dispose();
-            _backgroundPaint = new SKPaint() { Style = SKPaintStyle.Fill, Color = BackroundColor };
+            _backgroundPaint = new SKPaint() { Style = SKPaintStyle.Fill, Color = BackgroundColor };
         }
 
         public override void Draw(SKCanvas canvas)

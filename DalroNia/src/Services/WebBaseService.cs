@@ -21,14 +21,14 @@ namespace DalroNia.Services
         {
         }
 
-        protected WebBaseService(int retires)
+        protected WebBaseService(int retries)
         {
-            this.Retries = retires;
+            this.Retries = retries;
         }
 
-        protected WebBaseService(int retires, int timeOut, int backOff)
+        protected WebBaseService(int retries, int timeOut, int backOff)
         {
-            this.Retries = retires;
+            this.Retries = retries;
             this.TimeOut = timeOut;
             this._backOff = backOff;
         }
@@ -111,7 +111,7 @@ namespace DalroNia.Services
                 return await HandleRequest<T>(requestFunc, false);
         }
 
-        protected async Task<WebServiceResponse<TokenReponse>> LoginAsync(string userName, string password)
+        protected async Task<WebServiceResponse<TokenResponse>> LoginAsync(string userName, string password)
         {
 
             var formData = new List<KeyValuePair<string, string>>{
@@ -124,10 +124,10 @@ namespace DalroNia.Services
                     new HttpRequestMessage(HttpMethod.Post, $"{GlobalSettings.Instance.DefaultEndpoint}/Token")
                     { Content = new FormUrlEncodedContent(formData) };
 
-            return await HandleRequest<TokenReponse>(requestFunc, false);
+            return await HandleRequest<TokenResponse>(requestFunc, false);
         }
 
-        protected async Task<WebServiceResponse<TokenReponse>> LoginExternalAsync(string provider, string token)
+        protected async Task<WebServiceResponse<TokenResponse>> LoginExternalAsync(string provider, string token)
         {
   
             var formData = new List<KeyValuePair<string, string>>{
@@ -139,7 +139,7 @@ namespace DalroNia.Services
                     new HttpRequestMessage(HttpMethod.Post, $"{GlobalSettings.Instance.DefaultEndpoint}/Token")
                     { Content = new FormUrlEncodedContent(formData) };
 
-            return await HandleRequest<TokenReponse>(requestFunc, false);
+            return await HandleRequest<TokenResponse>(requestFunc, false);
         }
         /// <summary>
         /// Sends with noResponse set, so the body of a success reply is not read and Data stays

@@ -15,12 +15,12 @@ namespace DalroNia.ViewModels.Calcs
     public class BarometerViewModel : BindableBase
     {
         private readonly IPreferencesService _preferencesService;
-        private double? _atmorphericPressure;
+        private double? _atmosphericPressure;
 
         public double? AtmosphericPressure
         {
-            get => _atmorphericPressure;
-            set => SetProperty(ref _atmorphericPressure, value);
+            get => _atmosphericPressure;
+            set => SetProperty(ref _atmosphericPressure, value);
         }
 
         private string _atmosphericPressureLabel;

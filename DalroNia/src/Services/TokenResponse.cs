@@ -6,7 +6,7 @@ namespace DalroNia.Services
     /// <summary>
     /// Token reply parsed from JSON; each property maps to the key named in its attribute.
     /// </summary>
-    public class TokenReponse
+    public class TokenResponse
     {
         [JsonProperty("access_token")]
         public string AccessToken { get; set; }
