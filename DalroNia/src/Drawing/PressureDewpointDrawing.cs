@@ -220,7 +220,7 @@ namespace DalroNia.Drawing
         private void CreateTopPressureGauge()
         {
             // Button centre is 1.75 cells above the pipe top.
-            var rectTop = _centreY - (_pipeYRadius + (_gridSize * 1.75f));
+            var rowCentreY = _centreY - (_pipeYRadius + (_gridSize * 1.75f));
 
             CreatePipeFlange(_gridSize, new SKPoint(_gridSize * 5.5f, _centreY - _pipeYRadius - (_gridSize * 0.125f)));
             CreatePipe(new SKPoint(_gridSize * 5.5f, _centreY - _pipeYRadius), new SKPoint(_gridSize * 5.5f, _centreY - (_pipeYRadius + (_gridSize * 1f))), _gridSize / 8);
@@ -229,7 +229,7 @@ namespace DalroNia.Drawing
             _pressureButton = new RoundedButton(this)
             {
                 Id = "pressureButton",
-                LayoutBounds = new SKRect(_gridSize  * 0.5f, rectTop - (_gridSize * 0.75f), _gridSize * 6.25f, rectTop + (_gridSize * 0.75f)),
+                LayoutBounds = new SKRect(_gridSize  * 0.5f, rowCentreY - (_gridSize * 0.75f), _gridSize * 6.25f, rowCentreY + (_gridSize * 0.75f)),
                 Text = "Enter Pressure",
                 TextSize = _textSize,
                 TextAlign = SKTextAlign.Left,
@@ -243,7 +243,7 @@ namespace DalroNia.Drawing
             // cells.
             AddDrawable(new Image(this)
             {
-                LayoutBounds = new SKRect(_gridSize * 4.75f, rectTop - (_gridSize * 0.75f), _gridSize * 6.25f, rectTop + (_gridSize * 0.75f)),
+                LayoutBounds = new SKRect(_gridSize * 4.75f, rowCentreY - (_gridSize * 0.75f), _gridSize * 6.25f, rowCentreY + (_gridSize * 0.75f)),
                 Filename = "pressure_high.png"
             });
 
@@ -302,27 +302,27 @@ namespace DalroNia.Drawing
         {
             // Centre line of the regulator and atmospheric read-out, 1.5 cells below the pipe
             // bottom.
-            var rectTop = _centreY + (_pipeYRadius + (_gridSize * 1.5f));
+            var rowCentreY = _centreY + (_pipeYRadius + (_gridSize * 1.5f));
 
             CreatePipeFlange(_gridSize, new SKPoint(_gridSize * 4f, _centreY + _pipeYRadius));
             CreatePipe(new SKPoint(_gridSize * 4f, _centreY + _pipeYRadius + (_gridSize * 0.125f)), new SKPoint(_gridSize * 4f, _centreY + _pipeYRadius + (_gridSize * 0.75f)), _gridSize / 8);
             CreateHInstrumentFlange(_gridSize, new SKPoint(_gridSize * 4f, _centreY + _pipeYRadius + (_gridSize * 0.5625f)));
             AddDrawable(new Image(this)
                 {
-                    LayoutBounds = new SKRect(_gridSize * 3.25f, rectTop - (_gridSize * 0.75f), _gridSize * 4.75f, rectTop + (_gridSize * 0.75f)),
+                    LayoutBounds = new SKRect(_gridSize * 3.25f, rowCentreY - (_gridSize * 0.75f), _gridSize * 4.75f, rowCentreY + (_gridSize * 0.75f)),
                     Filename = "pressure_regulator.png"
             });
             CreateHInstrumentFlange(_gridSize, new SKPoint(_gridSize * 4f, _centreY + _pipeYRadius + (_gridSize * 2.1875f)));
 
-            CreateVInstrumentFlange(_gridSize, new SKPoint(_gridSize * 4.875f, rectTop));
-            CreatePipe(new SKPoint(_gridSize * 4.75f, rectTop), new SKPoint(_gridSize * 5.5f, rectTop), _gridSize / 8);
-            CreateVInstrumentFlange(_gridSize, new SKPoint(_gridSize * 5.5625f, rectTop));
+            CreateVInstrumentFlange(_gridSize, new SKPoint(_gridSize * 4.875f, rowCentreY));
+            CreatePipe(new SKPoint(_gridSize * 4.75f, rowCentreY), new SKPoint(_gridSize * 5.5f, rowCentreY), _gridSize / 8);
+            CreateVInstrumentFlange(_gridSize, new SKPoint(_gridSize * 5.5625f, rowCentreY));
 
             // Atmospheric display
             _atmosphericLabel = new RoundedLabel(this)
             {
                 Id = "atmosphericLabel",
-                LayoutBounds = new SKRect(_gridSize * 5.5f, rectTop - (_gridSize * 0.75f), _gridSize * 11f, rectTop + (_gridSize * 0.75f)),
+                LayoutBounds = new SKRect(_gridSize * 5.5f, rowCentreY - (_gridSize * 0.75f), _gridSize * 11f, rowCentreY + (_gridSize * 0.75f)),
                 Text = GetAtmosphericPressure(DefaultPressureUnit),
                 TextSize = _textSize,
                 TextAlign = SKTextAlign.Right,
@@ -332,7 +332,7 @@ namespace DalroNia.Drawing
 
             // The low-pressure icon shares these bounds with a white oval under it, at the left
             // end of the atmospheric label.
-            var lbounds = new SKRect(_gridSize * 5.5f, rectTop - (_gridSize * 0.75f), _gridSize * 7.00f, rectTop + (_gridSize * 0.75f));
+            var lbounds = new SKRect(_gridSize * 5.5f, rowCentreY - (_gridSize * 0.75f), _gridSize * 7.00f, rowCentreY + (_gridSize * 0.75f));
 
             AddDrawable(new SolidOval(this)
             {
@@ -346,15 +346,15 @@ namespace DalroNia.Drawing
                 ZIndex = 3,
             });
 
-            CreatePipe(new SKPoint(_gridSize * 4f, rectTop + (_gridSize * 0.75f)), new SKPoint(_gridSize * 4f, rectTop + (_gridSize * 1.75f)), _gridSize / 8);
-            CreatePipe(new SKPoint(_gridSize * 4f, rectTop + (_gridSize * 1.75f)), new SKPoint(_gridSize * 6.5f, rectTop + (_gridSize * 1.75f)), _gridSize / 8);
+            CreatePipe(new SKPoint(_gridSize * 4f, rowCentreY + (_gridSize * 0.75f)), new SKPoint(_gridSize * 4f, rowCentreY + (_gridSize * 1.75f)), _gridSize / 8);
+            CreatePipe(new SKPoint(_gridSize * 4f, rowCentreY + (_gridSize * 1.75f)), new SKPoint(_gridSize * 6.5f, rowCentreY + (_gridSize * 1.75f)), _gridSize / 8);
 
-            CreateVInstrumentFlange(_gridSize, new SKPoint(_gridSize * 6.5625f, rectTop + _gridSize * 1.75f));
+            CreateVInstrumentFlange(_gridSize, new SKPoint(_gridSize * 6.5625f, rowCentreY + _gridSize * 1.75f));
 
             _concentrationBg1 = new SolidRectangle(this)
             {
                 BackgroundColor = SKColor.Parse("#D8E4E0"),
-                LayoutBounds = new SKRect(_gridSize * 6.5f, rectTop + (_gridSize * 1.75f), _gridSize * 11f, rectTop + (_gridSize * 2.75f)),
+                LayoutBounds = new SKRect(_gridSize * 6.5f, rowCentreY + (_gridSize * 1.75f), _gridSize * 11f, rowCentreY + (_gridSize * 2.75f)),
                 IsVisible = false
             };
             AddDrawable(_concentrationBg1);
@@ -364,7 +364,7 @@ namespace DalroNia.Drawing
             _dpLabel = new RoundedLabel(this)
             {
                 Id = "dpLabel",
-                LayoutBounds = new SKRect(_gridSize * 6.5f, rectTop + (_gridSize * 1f), _gridSize * 11f, rectTop + (_gridSize * 2.5f)),
+                LayoutBounds = new SKRect(_gridSize * 6.5f, rowCentreY + (_gridSize * 1f), _gridSize * 11f, rowCentreY + (_gridSize * 2.5f)),
                 Text = $"--- {UnitCodeLookup[DefaultTemperatureUnit]} Td",
                 TextSize = _textSize,
                 BackgroundColor = SKColor.Parse("#bcc4b9"),
@@ -375,7 +375,7 @@ namespace DalroNia.Drawing
             _concentrationLabel1 = new RoundedLabel(this)
             {
                 Id = "concentrationLabel1",
-                LayoutBounds = new SKRect(_gridSize * 6.5f, rectTop + (_gridSize * 2f), _gridSize * 11f, rectTop + (_gridSize * 3.5f)),
+                LayoutBounds = new SKRect(_gridSize * 6.5f, rowCentreY + (_gridSize * 2f), _gridSize * 11f, rowCentreY + (_gridSize * 3.5f)),
                 Text = $"--- ppm(V)",
                 TextSize = _textSize,
                 Padding = new Thickness(0, _gridSize/2, 0, 0),            
